@@ -165,6 +165,10 @@ namespace Welsavio.FatturaElettronicaCreaXml
             s = s.Replace(",", ".");
             return (s);
         }
+        public static string FormattaNumero(int num)
+        {
+            return FormattaNumero((decimal)num);
+        }
         public static string FormattaNumero(double num)
         {
             string s = num.ToString("##0.00######");

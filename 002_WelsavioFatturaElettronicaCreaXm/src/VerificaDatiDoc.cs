@@ -10,5 +10,14 @@ namespace Welsavio.FatturaElettronicaCreaXml
     [ClassInterface(ClassInterfaceType.None)]
     public partial class VerificaDatiDoc : IVerificaDatiDoc
     {
+        /// <summary>
+        /// The messages of the company data check followed by those of the invoice data check,
+        /// or null when neither reports anything.
+        /// </summary>
+        public string Esito(TestataDoc testataDoc)
+        {
+            string esito = testataDoc.ControlloDatiAzienda(testataDoc.DatiAzienda) + testataDoc.ControlloDatiFattura(testataDoc);
+            return esito.Length > 0 ? esito : null;
+        }
     }
 }
