@@ -9,6 +9,7 @@ using System.Data.SqlClient;
 using System.IO;
 using System.Linq;
 using System.Text;
+using TipoDB = Welsavio.FatturaElettronica.WebTec.WebTecTipoDB;
 
 namespace Welsavio.FatturaElettronica.Database
 {
@@ -333,11 +334,11 @@ namespace Welsavio.FatturaElettronica.Database
                 // 0: SQLServer, 1: Access
                 if (credenziali.TipoServizio == TipoServizio.FatturaPerTutti)
                 {
-                    whereClause = " WHERE Intermediario = 1 AND IdIntermediario = @idFattura";
+                    whereClause = " WHERE Intermediario = 2 AND IdIntermediario = @idFattura";
                 }
                 else
                 {
-                    whereClause = " WHERE Intermediario = 2 AND IdIntermediario = @idFattura";
+                    whereClause = " WHERE Intermediario = 1 AND IdIntermediario = @idFattura";
                 }
                 if (credenziali.TipoDB == TipoDB.Sql)
                 {

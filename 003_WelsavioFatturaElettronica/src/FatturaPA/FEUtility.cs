@@ -64,7 +64,11 @@ namespace Welsavio.FatturaElettronica.FatturaPA
         /// </summary>
         public string LeggiFileFirmato(string percorsoFile, bool convalidaFirma = false)
         {
-            byte[] dati = File.ReadAllBytes(percorsoFile);
+            return ContenutoFirmato(File.ReadAllBytes(percorsoFile), convalidaFirma);
+        }
+
+        internal static string ContenutoFirmato(byte[] dati, bool convalidaFirma = false)
+        {
             // DER begins with a SEQUENCE tag; anything else is taken as Base64 text.
             if (dati.Length > 0 && dati[0] != 0x30)
                 dati = Convert.FromBase64String(Regex.Replace(Encoding.ASCII.GetString(dati), "-----[^-]*-----", ""));
@@ -72,7 +76,15 @@ namespace Welsavio.FatturaElettronica.FatturaPA
             cms.Decode(dati);
             if (convalidaFirma)
                 cms.CheckSignature(true);
-            using (var reader = new StreamReader(new MemoryStream(cms.ContentInfo.Content), Encoding.UTF8, true))
+            return TestoXml(cms.ContentInfo.Content);
+        }
+
+        /// <summary>
+        /// XML bytes as text: a byte order mark picks the encoding, UTF-8 otherwise.
+        /// </summary>
+        internal static string TestoXml(byte[] dati)
+        {
+            using (var reader = new StreamReader(new MemoryStream(dati), Encoding.UTF8, true))
             {
                 return reader.ReadToEnd();
             }
