@@ -104,6 +104,20 @@ namespace Welsavio.FatturaElettronica.Tests
         }
 
         [Fact]
+        public void OttieniStatoFattura_DaStatoENotifiche()
+        {
+            var proxy = new WebTecServiceProxy(Credenziali.WebTecHostUrl, Credenziali.WebTecRoot, Credenziali.WebTecDbName);
+
+            StatoFattura stato = proxy.OttieniStatoFattura(Servizi.Utente, Servizi.Password, 2);
+            Assert.Equal((true, 2, 100002L, Stato.ConsegnataADestinatario, "Mario Rossi"), (stato.Esiste, stato.IdFattura, stato.IdSdi, stato.Stato, stato.DenominazioneCreditore));
+            EstremiNotifica notifica = Assert.Single(stato.Notifiche);
+            Assert.Equal(("Ricevuta di consegna", "2026-11-21", "18:45:00"), (notifica.DescrizioneTipo, notifica.DataRicezione, notifica.OraRicezione));
+
+            Assert.False(proxy.OttieniStatoFattura(Servizi.Utente, Servizi.Password, 99).Esiste);
+            Assert.Throws<WebException>(() => proxy.OttieniStatoFattura(Servizi.Utente, "sbagliata", 2));
+        }
+
+        [Fact]
         public void LeggiFileXML_RiconosceUTF16EFileMancanti()
         {
             var fattura = new EstremiFattura { NomeFileXml = "utf16.xml", DataRicezione = new DateTime(2026, 2, 3) };

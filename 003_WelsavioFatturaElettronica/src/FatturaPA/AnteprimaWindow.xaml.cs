@@ -21,6 +21,7 @@ namespace Welsavio.FatturaElettronica.FatturaPA
         public AnteprimaWindow(CredenzialiServizio credenziali, int idFattura)
         {
             InitializeComponent();
+            VM.PropertyChanged += (s, e) => { if (e.PropertyName == nameof(VM.HtmlAnteprima) && !string.IsNullOrEmpty(VM.HtmlAnteprima)) AnteprimaBrowser.NavigateToString(VM.HtmlAnteprima); };
 
             p_idFattura = idFattura;
             // Credentials go on the view model only after InitializeComponent has created the

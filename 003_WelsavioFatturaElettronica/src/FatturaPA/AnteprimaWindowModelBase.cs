@@ -11,11 +11,9 @@ using Welsavio.FatturaElettronica.WebTec;
 using System.Reflection;
 using System.IO;
 using System.Xml;
-using Welsavio.FatturaElettronica.XsltExtension;
 using System.Xml.Xsl;
 using System.IO.Packaging;
 using Welsavio.FatturaElettronica.Properties;
-using Welsavio.FatturaElettronica.Utility;
 using System.Text.RegularExpressions;
 
 namespace Welsavio.FatturaElettronica.FatturaPA
@@ -331,7 +329,7 @@ namespace Welsavio.FatturaElettronica.FatturaPA
                 }
                 File.WriteAllText(percorsoFile, fatt.Xml);
             }
-            else if (Credenziali.TipoServizio == TipiServizio.WebTecRest)
+            else if (Credenziali.TipoServizio == TipoServizio.WebTec)
             {
                 var wt = new WebTecServiceProxy(Credenziali.WebTecHostUrl, Credenziali.WebTecRoot, Credenziali.WebTecDbName);
                 // Task.Run keeps the blocking service call off the UI thread.
@@ -348,7 +346,7 @@ namespace Welsavio.FatturaElettronica.FatturaPA
             }
             else
             {
-                // Only WebTecRest is supported. Any other service type is reported through
+                // Only WebTec is supported. Any other service type is reported through
                 // TipoServizioNonGestito.
                 OnTipoServizioNonGestito();
             }
@@ -381,7 +379,7 @@ namespace Welsavio.FatturaElettronica.FatturaPA
                 }
                 else if (Credenziali != null)
                 {                    
-                    if (Credenziali.TipoServizio == TipiServizio.WebTecRest)
+                    if (Credenziali.TipoServizio == TipoServizio.WebTec)
                     {
                         var wt = new WebTecServiceProxy(Credenziali.WebTecHostUrl, Credenziali.WebTecRoot, Credenziali.WebTecDbName);
                         fatt.Xml = await Task.Run(() => wt.OttieniXmlFattura(Credenziali.Utente, Credenziali.Password, fatt.IdFattura, null));
@@ -479,6 +477,16 @@ namespace Welsavio.FatturaElettronica.FatturaPA
             var args = new RequestStringEventArgs() { RequestedString = path };
             DownloadCompleted?.Invoke(this, args);
         }
+        /// <summary>
+        /// Declared for the windows that wire them (state changes, Excel export, simplified
+        /// invoices); nothing in the view models raises them yet.
+        /// </summary>
+        public event EventHandler StatoRespintaNonValido;
+        public event EventHandler FileExcelEsportato;
+        public event EventHandler FatturaSemplificataNonGestita;
+        public event EventHandler<ConfirmationEventArgs> ConfermaAggiornamento;
+        public event EventHandler<RequestStringEventArgs> RichiestaFileExcel;
+
         public event EventHandler PortareInPrimoPiano;
         protected void OnPortareInPrimoPiano()
         {

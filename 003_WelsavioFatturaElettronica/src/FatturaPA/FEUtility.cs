@@ -16,6 +16,7 @@ namespace Welsavio.FatturaElettronica.FatturaPA
     public class FEUtility : IFEUtility
     {
         private static readonly XmlSerializer Serializzatore = new XmlSerializer(typeof(FatturaElettronicaType));
+        private static readonly XmlSerializer SerializzatoreSemplificata = new XmlSerializer(typeof(Semplificata.FatturaElettronicaType));
 
         /// <summary>
         /// A file whose name ends in .p7m is opened as a signed file first.
@@ -87,6 +88,22 @@ namespace Welsavio.FatturaElettronica.FatturaPA
             using (var reader = new StreamReader(new MemoryStream(dati), Encoding.UTF8, true))
             {
                 return reader.ReadToEnd();
+            }
+        }
+
+        /// <summary>
+        /// The flat document of an invoice file, ordinary or simplified, plain or signed;
+        /// semplificata says which format the file holds.
+        /// </summary>
+        internal DatiDocumento DatiDocumentoDaFile(string percorsoXml, int idFattura, DateTime dataRicezione, out bool semplificata)
+        {
+            string xml = PulisciXml(LeggiFileFattura(percorsoXml));
+            semplificata = xml.Contains("FatturaElettronicaSemplificata");
+            if (!semplificata)
+                return DatiDocumento.ConvertiDatiFattura(FatturaElettronicaDaDatiXml(xml), idFattura, 0, dataRicezione);
+            using (var reader = new StringReader(xml))
+            {
+                return DatiDocumento.ConvertiDatiFattura((Semplificata.FatturaElettronicaType)SerializzatoreSemplificata.Deserialize(reader), idFattura, 0, dataRicezione);
             }
         }
 

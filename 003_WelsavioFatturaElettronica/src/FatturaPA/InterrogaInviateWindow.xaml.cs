@@ -20,6 +20,7 @@ namespace Welsavio.FatturaElettronica.FatturaPA
         public InterrogaInviateWindow(CredenzialiServizio credenziali)
         {
             InitializeComponent();
+            VM.PropertyChanged += (s, e) => { if (e.PropertyName == nameof(VM.HtmlAnteprima) && !string.IsNullOrEmpty(VM.HtmlAnteprima)) AnteprimaBrowser.NavigateToString(VM.HtmlAnteprima); };
 
             // The resource already exists once InitializeComponent has run, so credentials can
             // only be set after it.

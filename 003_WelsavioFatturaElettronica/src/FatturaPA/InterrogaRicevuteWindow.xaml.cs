@@ -31,6 +31,7 @@ namespace Welsavio.FatturaElettronica.FatturaPA
         public InterrogaRicevuteWindow(CredenzialiServizio credenziali)
         {
             InitializeComponent();
+            VM.PropertyChanged += (s, e) => { if (e.PropertyName == nameof(VM.HtmlAnteprima) && !string.IsNullOrEmpty(VM.HtmlAnteprima)) AnteprimaBrowser.NavigateToString(VM.HtmlAnteprima); };
             usoCartellaLocale = false;
             VM.Credenziali = credenziali;
         }
@@ -42,6 +43,7 @@ namespace Welsavio.FatturaElettronica.FatturaPA
         public InterrogaRicevuteWindow(string percorsoCartellaLocale, bool ricevute)
         {
             InitializeComponent();
+            VM.PropertyChanged += (s, e) => { if (e.PropertyName == nameof(VM.HtmlAnteprima) && !string.IsNullOrEmpty(VM.HtmlAnteprima)) AnteprimaBrowser.NavigateToString(VM.HtmlAnteprima); };
             this.percorsoCartellaLocale = percorsoCartellaLocale;
             usoCartellaLocale = true;
             if (ricevute)
