@@ -362,6 +362,23 @@ namespace Welsavio.FatturaElettronica.Database
                 return result;
             }
         }
+        /// <summary>
+        /// Stores the invoice's new management state (CodiceStatoAggiornato) in its row, found by
+        /// the intermediary that the credentials name and the intermediary's id.
+        /// </summary>
+        public static void AggiornaStatoGestionale(CredenzialiServizio credenziali, EstremiFattura fattura)
+        {
+            using (IDbConnection conn = GestioneDatabase.Connessione(credenziali))
+            {
+                conn.Execute("UPDATE T2_FattureElettroniche SET CodiceStatoGestionale = @stato " +
+                             "WHERE TipoFattura = 1 AND Intermediario = @intermediario AND IdIntermediario = @idFattura", new
+                {
+                    stato = (int)fattura.CodiceStatoAggiornato,
+                    intermediario = credenziali.TipoServizio == TipoServizio.FatturaPerTutti ? 2 : 1,
+                    idFattura = fattura.IdFattura
+                });
+            }
+        }
     /// <summary>
     /// Reads the archived XML from the same yyyy/MM folder used when saving. Returns "" when the
     /// file is missing; throws if DataRicezione is null.
