@@ -159,28 +159,4 @@ namespace Welsavio.FatturaElettronica.FatturaPA.Semplificata
         N4,
         N5,
     }
-
-    [Serializable, XmlType(Namespace="http://ivaservizi.agenziaentrate.gov.it/docs/xsd/fatture/v1.0")]
-    public enum RegimeFiscaleType
-    {
-        RF01,
-        RF02,
-        RF04,
-        RF05,
-        RF06,
-        RF07,
-        RF08,
-        RF09,
-        RF10,
-        RF11,
-        RF12,
-        RF13,
-        RF14,
-        RF15,
-        RF16,
-        RF17,
-        RF18,
-        RF19,
-        RF20,
-    }
 }
