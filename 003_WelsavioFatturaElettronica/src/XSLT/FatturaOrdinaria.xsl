@@ -26,7 +26,7 @@
       <xsl:for-each select="(DatiAnagrafici/Anagrafica | . | AltriDatiIdentificativi)/*[self::Denominazione or self::Nome or self::Cognome]">
         <xsl:value-of select="."/><xsl:text> </xsl:text>
       </xsl:for-each>
-      <br/>Partita IVA: <xsl:value-of select=".//IdFiscaleIVA/IdPaese"/><xsl:value-of select=".//IdFiscaleIVA/IdCodice"/>
+      <xsl:if test=".//IdFiscaleIVA"><br/>Partita IVA: <xsl:value-of select=".//IdFiscaleIVA/IdPaese"/><xsl:value-of select=".//IdFiscaleIVA/IdCodice"/></xsl:if>
       <xsl:if test=".//CodiceFiscale"> - Codice fiscale: <xsl:value-of select=".//CodiceFiscale"/></xsl:if>
       <xsl:for-each select="(Sede | AltriDatiIdentificativi/Sede)[1]">
         <br/><xsl:value-of select="Indirizzo"/><xsl:text> </xsl:text><xsl:value-of select="NumeroCivico"/>,
