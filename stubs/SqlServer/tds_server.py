@@ -222,6 +222,13 @@ def done(token, status, count=0, command=0xC1):
     return bytes([token]) + struct.pack('<HHQ', status, command, count)
 
 
+def closing(rpc, status, count=0, command=0xC1):
+    """The end of a reply: DONE for a batch; DONEINPROC, RETURNSTATUS 0 and DONEPROC for an RPC."""
+    if not rpc:
+        return done(0xFD, status, count, command)
+    return done(0xFF, status, count, command) + b'\x79' + struct.pack('<i', 0) + done(0xFE, status & 0x02)
+
+
 def error_token(message):
     body = struct.pack('<iBB', 50000, 1, 16) + us_varchar(message) + b_varchar('tds-stand-in') + b_varchar('') + struct.pack('<i', 1)
     return b'\xAA' + struct.pack('<H', len(body)) + body
@@ -309,16 +316,15 @@ class Handler(socketserver.BaseRequestHandler):
                 rows = cursor.fetchall()
                 count = cursor.rowcount
                 if cursor.description is None:
-                    return done(0xFF if rpc else 0xFD, 0x10, max(count, 0), 0xC3) + (b'\x79' + struct.pack('<i', 0) + done(0xFE, 0x00) if rpc else b'')
+                    return closing(rpc, 0x10, max(count, 0), 0xC3)
                 names = [d[0] for d in cursor.description]
                 types = column_types(db, sql, names, rows)
         except Exception as e:
-            return error_token(str(e)) + (done(0xFF, 0x02) + b'\x79' + struct.pack('<i', 0) + done(0xFE, 0x02) if rpc else done(0xFD, 0x02))
+            return error_token(str(e)) + closing(rpc, 0x02)
         out = b'\x81' + struct.pack('<H', len(names)) + b''.join(encode_column(t, n) for t, n in zip(types, names))
         for row in rows:
             out += b'\xD1' + b''.join(encode_value(t, v) for t, v in zip(types, row))
-        token = 0xFF if rpc else 0xFD
-        return out + done(token, 0x10, len(rows)) + (b'\x79' + struct.pack('<i', 0) + done(0xFE, 0x00) if rpc else b'')
+        return out + closing(rpc, 0x10, len(rows))
 
 
 class Server(socketserver.ThreadingTCPServer):

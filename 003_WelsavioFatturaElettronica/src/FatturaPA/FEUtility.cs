@@ -97,11 +97,15 @@ namespace Welsavio.FatturaElettronica.FatturaPA
         /// </summary>
         internal DatiDocumento DatiDocumentoDaFile(string percorsoXml, int idFattura, DateTime dataRicezione, out bool semplificata)
         {
-            string xml = PulisciXml(LeggiFileFattura(percorsoXml));
+            return DatiDocumentoDaXml(LeggiFileFattura(percorsoXml), idFattura, dataRicezione, out semplificata);
+        }
+
+        internal DatiDocumento DatiDocumentoDaXml(string xml, int idFattura, DateTime dataRicezione, out bool semplificata)
+        {
             semplificata = xml.Contains("FatturaElettronicaSemplificata");
             if (!semplificata)
                 return DatiDocumento.ConvertiDatiFattura(FatturaElettronicaDaDatiXml(xml), idFattura, 0, dataRicezione);
-            using (var reader = new StringReader(xml))
+            using (var reader = new StringReader(PulisciXml(xml)))
             {
                 return DatiDocumento.ConvertiDatiFattura((Semplificata.FatturaElettronicaType)SerializzatoreSemplificata.Deserialize(reader), idFattura, 0, dataRicezione);
             }

@@ -70,7 +70,8 @@ namespace Welsavio.FatturaElettronica.FatturaPA
                 .OrderBy(f => f, StringComparer.Ordinal)
                 .Select((percorso, i) =>
                 {
-                    DatiDocumento doc = fe.DatiDocumentoDaFile(percorso, i + 1, File.GetLastWriteTime(percorso), out bool semplificata);
+                    string xml = fe.LeggiFileFattura(percorso);
+                    DatiDocumento doc = fe.DatiDocumentoDaXml(xml, i + 1, File.GetLastWriteTime(percorso), out bool semplificata);
                     return new EstremiFattura
                     {
                         IdFattura = doc.IdFattura,
@@ -82,7 +83,7 @@ namespace Welsavio.FatturaElettronica.FatturaPA
                         NFattura = doc.Numero,
                         NomeFileXml = Path.GetFileName(percorso),
                         DataRicezione = doc.DataRicezione.Date,
-                        Xml = fe.LeggiFileFattura(percorso)
+                        Xml = xml
                     };
                 }).ToArray();
         }
