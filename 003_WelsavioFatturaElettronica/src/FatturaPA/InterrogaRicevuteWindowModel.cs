@@ -28,6 +28,46 @@ namespace Welsavio.FatturaElettronica.FatturaPA
         public event EventHandler<ConfirmationEventArgs> ArchiviareFattura;
 
         /// <summary>
+        /// In remote mode (with credentials) a change of the state filter searches again.
+        /// </summary>
+        public InterrogaRicevuteWindowModel()
+        {
+            Filtri.PropertyChanged += (s, e) =>
+            {
+                if (e.PropertyName == nameof(FiltriFatturePassive.Stato) && Credenziali != null)
+                    Interroga();
+            };
+        }
+
+        /// <summary>
+        /// Setting the credentials, as the remote window does when it is built, searches with them.
+        /// </summary>
+        public override CredenzialiServizio Credenziali
+        {
+            get => base.Credenziali;
+            set
+            {
+                base.Credenziali = value;
+                Interroga();
+            }
+        }
+
+        /// <summary>
+        /// Runs InterrogaAsync from a setter; its errors go to UnhandledException.
+        /// </summary>
+        async void Interroga()
+        {
+            try
+            {
+                await InterrogaAsync();
+            }
+            catch (Exception ex)
+            {
+                OnUnhandledException(ex);
+            }
+        }
+
+        /// <summary>
         /// Searches the invoice database with the filters, which are saved for the next time.
         /// </summary>
         public async Task InterrogaAsync()
