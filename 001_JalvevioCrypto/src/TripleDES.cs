@@ -219,10 +219,15 @@ namespace Jalvevio.Crypto
       
       // Inizializza la chiave di cifratura
       // e il vettore di inizializzazione
+      using System.Security.Cryptography.ICryptoTransform decifratore = tDESalg.CreateDecryptor(Convert.FromBase64String(Chiave), Convert.FromBase64String(IV)) ;
       cStream = new System.Security.Cryptography.CryptoStream(mSource,
-        tDESalg.CreateDecryptor(Convert.FromBase64String(Chiave), Convert.FromBase64String(IV)),
+        decifratore,
         System.Security.Cryptography.CryptoStreamMode.Read) ;
-      int byteLetti = cStream.Read(Dest, 0, Dest.Length) ;
+      // Read può restituire meno byte di quelli chiesti: legge finché lo stream non è finito
+      int byteLetti = 0, letti ;
+      while ((letti = cStream.Read(Dest, byteLetti, Dest.Length - byteLetti)) > 0)
+        byteLetti += letti ;
+      cStream.Close() ;
 
       // Restituisce la stringa
       return(System.Text.Encoding.Unicode.GetString(Dest, 0, byteLetti)) ;
