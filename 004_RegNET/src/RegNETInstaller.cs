@@ -53,9 +53,8 @@ namespace RegNET
             {
                 if (currentPathItems.Contains(libDirectory, StringComparer.InvariantCultureIgnoreCase))
                 {
-                    // Remove compares exactly, so an entry that matched only by case stays in
-                    // PATH.
-                    currentPathItems.Remove(libDirectory);
+                    // Removal ignores case too, so an entry spelled differently goes as well.
+                    currentPathItems.RemoveAll(item => string.Equals(item, libDirectory, StringComparison.InvariantCultureIgnoreCase));
                 }
             }
 

@@ -84,7 +84,7 @@ namespace RegNET
                 };
                 var outputBuilder = new StringBuilder();
                 var errorBuilder = new StringBuilder();
-                var ngen = new Process { StartInfo = startInfo };
+                using var ngen = new Process { StartInfo = startInfo };
                 ngen.OutputDataReceived += (_, args) => outputBuilder.Append(args.Data);
                 ngen.ErrorDataReceived += (_, args) => errorBuilder.Append(args.Data);
                 ngen.Start();
@@ -114,7 +114,7 @@ namespace RegNET
             var outputBuilder = new StringBuilder();
             var errorBuilder = new StringBuilder();
 
-            var regasm = new Process { StartInfo = startInfo };
+            using var regasm = new Process { StartInfo = startInfo };
             // Lines are appended without separators, so the text shown to the user runs lines
             // together.
             regasm.OutputDataReceived += (_, args) => outputBuilder.Append(args.Data);

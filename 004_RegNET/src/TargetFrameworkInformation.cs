@@ -95,10 +95,14 @@ namespace RegNET
             // Matched by name text because reflection-only data cannot be compared to the
             // attribute type directly.
             CustomAttributeData customData = customDatas.Where(a => a.ToString().Contains("TargetFrameworkAttribute")).FirstOrDefault();
+            // Libraries built for 2.0 to 3.5 carry no TargetFrameworkAttribute: the runtime version
+            // of the image names the framework, e.g. "v2.0.50727" gives ".NETFramework,Version=v2.0".
             if (customData == null)
             {
-                throw new ArgumentException(string.Format(
-                    "Assembly {0} does not have a TargetFrameworkAttribute.", asm), "asm");
+                return new TargetFrameworkInformation
+                {
+                    FrameworkName = ".NETFramework,Version=" + asm.ImageRuntimeVersion.Substring(0, 4),
+                };
             }
 
             string fxName = customData.ConstructorArguments[0].Value as string;

@@ -17,11 +17,11 @@ namespace RegNET.Tests
         private static readonly string Bin = AppDomain.CurrentDomain.BaseDirectory;
         private readonly string cartella = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "regnet-" + Guid.NewGuid().ToString("N"))).FullName;
         private readonly string libreria;
+        private static readonly string RegAsm = Path.GetFullPath(Path.Combine(Bin, "../../../../../stubs/RegAsm/bin/v4.0.30319/RegAsm.exe"));
 
         public RegNETTests()
         {
-            string regAsm = Path.GetFullPath(Path.Combine(Bin, "../../../../../stubs/RegAsm/bin/v4.0.30319/RegAsm.exe"));
-            Assert.Equal(0, Esegui(regAsm, out string output, "/installroot"));
+            Assert.Equal(0, Esegui(RegAsm, out string output, "/installroot"));
             libreria = Path.Combine(cartella, "Jalvevio.Crypto.dll");
             File.Copy(Path.Combine(Bin, "Jalvevio.Crypto.dll"), libreria);
         }
@@ -89,6 +89,30 @@ namespace RegNET.Tests
             Assert.Null(Registro(@"HKEY_CLASSES_ROOT\Jalvevio.Crypto.TripleDES\CLSID", ""));
             Assert.Null(Registro(@"HKEY_CLASSES_ROOT\CLSID\" + Clsid, ""));
             Assert.False(File.Exists(tlb));
+        }
+
+        [Fact]
+        public void Registra_LibreriaPerIlFramework2_ConIlRegAsmDellaVersione2()
+        {
+            // Built for 2.0 (mcs -sdk:2), the library has no TargetFrameworkAttribute: its image names runtime v2.0.50727.
+            string sorgente = Path.Combine(cartella, "Vecchia.cs"), vecchia = Path.Combine(cartella, "Vecchia.dll");
+            File.WriteAllText(sorgente, "[assembly: System.Runtime.InteropServices.ComVisible(true)] namespace Vecchia { [System.Runtime.InteropServices.Guid(\"0F4A2C1E-2B7D-4E55-9A11-3C5D7E9F0A21\")] public class Classe { } }");
+            Assert.Equal(0, Esegui(Path.Combine(Path.GetDirectoryName(typeof(object).Assembly.Location), "mcs.exe"), out string output, "-sdk:2", "-target:library", "-out:" + vecchia, sorgente));
+            // InstallRoot points at a root that holds only v2.0.50727\RegAsm.exe.
+            string regAsm2 = Path.Combine(Directory.CreateDirectory(Path.Combine(cartella, "Framework", "v2.0.50727")).FullName, "RegAsm.exe");
+            File.Copy(RegAsm, regAsm2);
+            Assert.Equal(0, Esegui(regAsm2, out output, "/installroot"));
+            try
+            {
+                Assert.Equal(0, RegNET(out output, vecchia));
+                Assert.Contains("Fatto", output);
+                Assert.Equal("v2.0.50727", Registro(@"HKEY_CLASSES_ROOT\CLSID\{0F4A2C1E-2B7D-4E55-9A11-3C5D7E9F0A21}\InprocServer32", "RuntimeVersion"));
+                Assert.Equal(0, RegNET(out output, "/u", vecchia));
+            }
+            finally
+            {
+                Esegui(RegAsm, out output, "/installroot");
+            }
         }
 
         [Fact]
