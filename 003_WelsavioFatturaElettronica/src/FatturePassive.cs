@@ -125,7 +125,8 @@ namespace Welsavio.FatturaElettronica
 
         /// <summary>
         /// Downloads the received invoices after ultimoId, up to the day aData, into the archive and
-        /// T2_FattureElettroniche, and returns the new last id.
+        /// T2_FattureElettroniche, and returns the new last id. When an invoice could not be stored
+        /// it throws, with the error logged, so the host keeps its last id and fetches it again.
         /// </summary>
         public object ScaricaNuoveFatture(int ultimoId, DateTime aData)
         {
@@ -133,7 +134,8 @@ namespace Welsavio.FatturaElettronica
                 return ScaricaDaFatturaPerTutti(ultimoId, aData);
             var servizio = new WebTecServiceProxy(Credenziali.WebTecHostUrl, Credenziali.WebTecRoot, Credenziali.WebTecDbName);
             WebTecFAEPassivaSearchResult ricerca = servizio.RicercaFatturePassive(Credenziali.Utente, Credenziali.Password, ultimoId, aData);
-            GestioneDatabase.ImportaPassiveDaIntermediarioPADigitale(Credenziali, ricerca, Credenziali.StringaConnessione);
+            if (!GestioneDatabase.ImportaPassiveDaIntermediarioPADigitale(Credenziali, ricerca, Credenziali.StringaConnessione))
+                throw new InvalidOperationException("Alcune fatture non sono state importate: i dettagli sono in FatturaElettronica.log.");
             return ricerca.result.seq_FATTURE.Select(f => f.IdFattura).DefaultIfEmpty(ultimoId).Max();
         }
 

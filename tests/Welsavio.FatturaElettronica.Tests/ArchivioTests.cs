@@ -101,6 +101,8 @@ namespace Welsavio.FatturaElettronica.Tests
             fattura.DecodificaAllegati();
             Assert.True(fattura.HaAllegati);
             Assert.Equal("Intervento del 20/11/2026, ore 2.", Encoding.ASCII.GetString(fattura.Allegati["dettaglio.txt"]));
+
+            Assert.Null(GestioneDatabase.RicercaFatturainDatabase(Credenziali, 99));
         }
 
         [Fact]

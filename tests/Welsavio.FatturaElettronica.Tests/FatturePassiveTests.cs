@@ -98,11 +98,16 @@ namespace Welsavio.FatturaElettronica.Tests
         }
 
         [Fact]
-        public void ScaricaNuoveFatture_AccessoRifiutato()
+        public void ScaricaNuoveFatture_AccessoRifiutatoOArchivioNonScrivibile()
         {
             var rifiutato = new FatturePassive { Credenziali = servizi.Credenziali("sbagliata") };
             Assert.Throws<WebException>(() => rifiutato.ScaricaNuoveFatture(0, new DateTime(2026, 11, 30)));
             Assert.Throws<WebException>(() => rifiutato.RiscaricaXmlFattura(1, "a.xml", DateTime.Today));
+
+            // A file where the archive folder should be: no invoice is stored, and the download does not report success.
+            var senzaArchivio = new FatturePassive { Credenziali = servizi.Credenziali() };
+            senzaArchivio.Credenziali.PercorsoArchiviazioneXML = Path.Combine(servizi.Cartella, "db.sqlite");
+            Assert.Throws<InvalidOperationException>(() => senzaArchivio.ScaricaNuoveFatture(0, new DateTime(2026, 11, 30)));
         }
     }
 }

@@ -46,11 +46,12 @@ namespace Welsavio.FatturaElettronica.Database
 
         /// <summary>
         /// Intermediario 1, TipoFattura 1. A failure on one invoice, whether download, file write
-        /// or insert, is swallowed and the loop moves on, so the result is always true even if
-        /// nothing was stored.
+        /// or insert, is logged and the loop moves on; the result is false when any invoice was
+        /// not stored.
         /// </summary>
         public static bool ImportaPassiveDaIntermediarioPADigitale(CredenzialiServizio Credenziali, WebTecFAEPassivaSearchResult apiResult, string StringaConnessione)
         {
+            bool esito = true;
             using (IDbConnection conn = GestioneDatabase.Connessione(Credenziali))
             {
                 foreach (var result in apiResult.result.seq_FATTURE)
@@ -89,12 +90,16 @@ namespace Welsavio.FatturaElettronica.Database
                                     "@DataDocumento, @ImportoFattura, @NDocumento, @DataOraInvioRicezione, @NomeFileXml, @CodiceStato)", fatt);
 
                     }
-                    catch (Exception e) { }
+                    catch (Exception e)
+                    {
+                        Utility.LogEccezione(nameof(ImportaPassiveDaIntermediarioPADigitale), e);
+                        esito = false;
+                    }
                 }
 
 
             }
-            return true;
+            return esito;
         }
 
         /// <summary>
@@ -322,8 +327,7 @@ namespace Welsavio.FatturaElettronica.Database
             }
         }
         /// <summary>
-        /// Looks up one invoice by the intermediary's id. FirstOrDefault gives null when no row
-        /// matches, and reading Xml on it then throws.
+        /// Looks up one invoice by the intermediary's id; null when no row matches.
         /// </summary>
         public static EstremiFattura RicercaFatturainDatabase(CredenzialiServizio credenziali, int idFattura)
         {
@@ -357,7 +361,8 @@ namespace Welsavio.FatturaElettronica.Database
 
                 }).FirstOrDefault();
 
-                result.Xml = LeggiFileXML(credenziali, result);
+                if (result != null)
+                    result.Xml = LeggiFileXML(credenziali, result);
 
                 return result;
             }

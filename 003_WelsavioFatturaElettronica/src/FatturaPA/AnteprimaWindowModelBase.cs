@@ -246,8 +246,10 @@ namespace Welsavio.FatturaElettronica.FatturaPA
                 string percorsoCartella = OnRichiestaCartellaDownload();
                 if (!string.IsNullOrEmpty(percorsoCartella))
                 {
-                    await ScaricaInCartellaAsync(fatt, percorsoCartella);
-                    OnDownloadCompleted(Path.Combine(percorsoCartella, fatt.NomeFileXml));
+                    // Completion names the file actually written, and is not raised when none was.
+                    string percorsoFile = await ScaricaInCartellaAsync(fatt, percorsoCartella);
+                    if (percorsoFile != null)
+                        OnDownloadCompleted(percorsoFile);
                 }
             }
             catch (Exception ex)
@@ -303,12 +305,12 @@ namespace Welsavio.FatturaElettronica.FatturaPA
         }
 
         /// <summary>
-        /// Ritorna il file chiamato in causa
+        /// Ritorna il file chiamato in causa: its path, or null when nothing was written.
         /// </summary>
-        private async Task ScaricaInCartellaAsync(EstremiFattura fatt, string percorsoCartella)
+        private async Task<string> ScaricaInCartellaAsync(EstremiFattura fatt, string percorsoCartella)
         {
             if (fatt == null || Credenziali == null)
-                return;
+                return null;
             string percorsoFile = Path.Combine(percorsoCartella, fatt.NomeFileXml);
             if (percorsoFile.ToLower().EndsWith(".p7m"))
             {
@@ -343,13 +345,17 @@ namespace Welsavio.FatturaElettronica.FatturaPA
                     }
                     File.WriteAllText(percorsoFile, fatt.Xml);
                 }
+                else
+                    return null;
             }
             else
             {
                 // Only WebTec is supported. Any other service type is reported through
                 // TipoServizioNonGestito.
                 OnTipoServizioNonGestito();
+                return null;
             }
+            return percorsoFile;
         }
 
         /// <summary>
