@@ -65,13 +65,13 @@ namespace Welsavio.FatturaElettronicaCreaXml
                                 }
                             }
                         }
-                        if (!string.IsNullOrWhiteSpace(dati[i].Ndocumento)) xml.Append(Spazi(8) + "<IdDocumento>" + dati[i].Ndocumento + "</IdDocumento>" + acapo);
+                        if (!string.IsNullOrWhiteSpace(dati[i].Ndocumento)) xml.Append(Spazi(8) + "<IdDocumento>" + XMLEscape(dati[i].Ndocumento, 20) + "</IdDocumento>" + acapo);
                         // DateTime.MinValue means no date was set, so Data is omitted.
                         if (dati[i].DataDocumento > DateTime.MinValue) xml.Append(Spazi(8) + "<Data>" + dati[i].DataDocumento.ToString("yyyy-MM-dd") + "</Data>" + acapo);
-                        if (!string.IsNullOrWhiteSpace(dati[i].NumItem)) xml.Append(Spazi(8) + "<NumItem>" + dati[i].NumItem + "</NumItem>" + acapo);
-                        if (!string.IsNullOrWhiteSpace(dati[i].CodiceCommessaConvenzione)) xml.Append(Spazi(8) + "<CodiceCommessaConvenzione>" + dati[i].CodiceCommessaConvenzione + "</CodiceCommessaConvenzione>" + acapo);
-                        if (!string.IsNullOrWhiteSpace(dati[i].CodiceCUP)) xml.Append(Spazi(8) + "<CodiceCUP>" + dati[i].CodiceCUP + "</CodiceCUP>" + acapo);
-                        if (!string.IsNullOrWhiteSpace(dati[i].CodiceCIG)) xml.Append(Spazi(8) + "<CodiceCIG>" + dati[i].CodiceCIG + "</CodiceCIG>" + acapo);
+                        if (!string.IsNullOrWhiteSpace(dati[i].NumItem)) xml.Append(Spazi(8) + "<NumItem>" + XMLEscape(dati[i].NumItem, 20) + "</NumItem>" + acapo);
+                        if (!string.IsNullOrWhiteSpace(dati[i].CodiceCommessaConvenzione)) xml.Append(Spazi(8) + "<CodiceCommessaConvenzione>" + XMLEscape(dati[i].CodiceCommessaConvenzione, 100) + "</CodiceCommessaConvenzione>" + acapo);
+                        if (!string.IsNullOrWhiteSpace(dati[i].CodiceCUP)) xml.Append(Spazi(8) + "<CodiceCUP>" + XMLEscape(dati[i].CodiceCUP, 15) + "</CodiceCUP>" + acapo);
+                        if (!string.IsNullOrWhiteSpace(dati[i].CodiceCIG)) xml.Append(Spazi(8) + "<CodiceCIG>" + XMLEscape(dati[i].CodiceCIG, 15) + "</CodiceCIG>" + acapo);
                     }
 
                     switch (tipo)

@@ -124,7 +124,7 @@ namespace Welsavio.FatturaElettronicaCreaXml
                 // PEC is written only for ordinary customers, the same set that received the
                 // all-zero recipient code above. PA and intermediary customers are reached through
                 // the office code instead.
-                if (db.TipoSoggettoPA != TestataDoc.TipoSoggettoFattEl.PubblicaAmministrazione && db.TipoSoggettoPA != TestataDoc.TipoSoggettoFattEl.Intermediario)
+                if (db.TipoSoggettoPA != TestataDoc.TipoSoggettoFattEl.PubblicaAmministrazione && db.TipoSoggettoPA != TestataDoc.TipoSoggettoFattEl.Intermediario && !String.IsNullOrWhiteSpace(db.PEC))
                     s = RipetiCarattere(s, ' ', 6) + "<PECDestinatario>" + db.PEC + "</PECDestinatario>" + riga;
             }
             //***** FINE PEC DEL RAPPRESENTANTE FISCALE O CESSIONARIO ******
@@ -174,9 +174,9 @@ namespace Welsavio.FatturaElettronicaCreaXml
             if (db.TipoAnag == 0)  //sede del cliente
             {
                 s = RipetiCarattere(s, ' ', 8) + "<Anagrafica>" + riga;
-                // Trim removes the trailing space left when Rag2 is empty. The combined name is
-                // capped at 80 characters.
-                limitato = (db.DatiAzienda.RagioneSociale + " " + db.Rag2).Trim();
+                // Trim removes the trailing space left when RagioneSociale2 is empty. The combined
+                // name is capped at 80 characters.
+                limitato = (db.DatiAzienda.RagioneSociale + " " + db.DatiAzienda.RagioneSociale2).Trim();
                 limitato = XMLEscape(limitato, 80);
                 s = RipetiCarattere(s, ' ', 10) + "<Denominazione>" + limitato + "</Denominazione>" + riga;
                 if (!String.IsNullOrEmpty(db.DatiAzienda.CodEORI))
@@ -421,8 +421,7 @@ namespace Welsavio.FatturaElettronicaCreaXml
                     s = RipetiCarattere(s, ' ', 8) + "<CodiceFiscale>" + db.DatiAzienda.CodiceFiscale.ToUpper() + "</CodiceFiscale>" + riga;
                 //***** ANAGRAFICA *****
                 s = RipetiCarattere(s, ' ', 8) + "<Anagrafica>" + riga;
-                // Uses RagioneSociale2 of the company here, while the seller branch uses the
-                // record's Rag2.
+                // Uses RagioneSociale2 of the company, as the seller branch does.
                 s = RipetiCarattere(s, ' ', 10) + "<Denominazione>" + XMLEscape((db.DatiAzienda.RagioneSociale + " " + db.DatiAzienda.RagioneSociale2).Trim(), 80) + "</Denominazione>" + riga;
                 s = RipetiCarattere(s, ' ', 8) + "</Anagrafica>" + riga;
                 s = RipetiCarattere(s, ' ', 6) + "</DatiAnagrafici>" + riga;
@@ -555,14 +554,14 @@ namespace Welsavio.FatturaElettronicaCreaXml
             if (db.Dichiarazioni_Intento != null)
             {
                 for (int i = 0; i < db.Dichiarazioni_Intento.Count(); i++)
-                    s = RipetiCarattere(s, ' ', 8) + "<Causale>" + db.Dichiarazioni_Intento[i].Testo1 + "</Causale>" + riga;
+                    s = RipetiCarattere(s, ' ', 8) + "<Causale>" + XMLEscape(db.Dichiarazioni_Intento[i].Testo1, 200) + "</Causale>" + riga;
             }
             if (!String.IsNullOrEmpty(db.CausVendita))
-                s = RipetiCarattere(s, ' ', 8) + "<Causale>" + db.CausVendita + "</Causale>" + riga;
+                s = RipetiCarattere(s, ' ', 8) + "<Causale>" + XMLEscape(db.CausVendita, 200) + "</Causale>" + riga;
             if (db.CausaleFE != null)
             {
                 for (int i = 0; i < db.CausaleFE.Count(); i++)
-                    s = RipetiCarattere(s, ' ', 8) + "<Causale>" + db.CausaleFE[i].Testo1 + "</Causale>" + riga;
+                    s = RipetiCarattere(s, ' ', 8) + "<Causale>" + XMLEscape(db.CausaleFE[i].Testo1, 200) + "</Causale>" + riga;
             }
             s = RipetiCarattere(s, ' ', 6) + "</DatiGeneraliDocumento>" + riga;
             //***** FINE DATI GENERALI DEL DOCUMENTO ********************************
@@ -576,7 +575,7 @@ namespace Welsavio.FatturaElettronicaCreaXml
                 // Rows with an empty description and rows whose Codart starts with %FE%TC get no
                 // number and no detail line. The same two filters appear in every later loop over
                 // RigheDoc.
-                if (!String.IsNullOrEmpty(db.RigheDoc[i].Descrizione))
+                if (!String.IsNullOrWhiteSpace(db.RigheDoc[i].Descrizione))
                 {
                     if (String.IsNullOrWhiteSpace(db.RigheDoc[i].Codart) || !db.RigheDoc[i].Codart.StartsWith("%FE%TC"))  //anticipo fattura da acconto fattura
                     {
@@ -606,7 +605,7 @@ namespace Welsavio.FatturaElettronicaCreaXml
             {
                 for (int i = 0; i < db.RigheDoc.Count(); i++)
                 {
-                    if (!String.IsNullOrEmpty(db.RigheDoc[i].Descrizione))
+                    if (!String.IsNullOrWhiteSpace(db.RigheDoc[i].Descrizione))
                     {
                         if (String.IsNullOrWhiteSpace(db.RigheDoc[i].Codart) || !db.RigheDoc[i].Codart.StartsWith("%FE%TC"))  //anticipo fattura da acconto fattura
                         {
@@ -697,12 +696,12 @@ namespace Welsavio.FatturaElettronicaCreaXml
                 reg_ddt_list = db.ElencoDatiAggiuntivi.Where(a => a.Tipo == 5).ToList();
                 for (int i = 0; i < reg_ddt_list.Count(); i++)
                 {
-                    // A DatiDDT element is opened for every entry. It is closed only inside the
-                    // Ndocumento branch, so each entry needs a document number.
-                    s = s = RipetiCarattere(s, ' ', 6) + "<DatiDDT>" + riga;
+                    // A DatiDDT element is written only for an entry with a document number, and is
+                    // opened and closed inside the Ndocumento branch.
                     if (!String.IsNullOrWhiteSpace(reg_ddt_list[i].Ndocumento))
                     {
-                        s = RipetiCarattere(s, ' ', 8) + "<NumeroDDT>" + reg_ddt_list[i].Ndocumento + "</NumeroDDT>" + riga;
+                        s = s = RipetiCarattere(s, ' ', 6) + "<DatiDDT>" + riga;
+                        s = RipetiCarattere(s, ' ', 8) + "<NumeroDDT>" + XMLEscape(reg_ddt_list[i].Ndocumento, 20) + "</NumeroDDT>" + riga;
                         if (reg_ddt_list[i].DataDocumento > DateTime.MinValue)
                             s = RipetiCarattere(s, ' ', 8) + "<DataDDT>" + reg_ddt_list[i].DataDocumento.ToString("yyyy-MM-dd") + "</DataDDT>" + riga;
                         if (!String.IsNullOrWhiteSpace(reg_ddt_list[i].RifNRiga))
@@ -751,7 +750,7 @@ namespace Welsavio.FatturaElettronicaCreaXml
                         // the note to the whole document.
                         if (ddt_list.Count() > 1)
                         {
-                            foreach (var regr in db.RigheDoc.Where(x => x.NDdt == reg.NDdt).ToList())
+                            foreach (var regr in db.RigheDoc.Where(x => x.NDdt == reg.NDdt && !String.IsNullOrWhiteSpace(x.Descrizione) && (String.IsNullOrWhiteSpace(x.Codart) || !x.Codart.StartsWith("%FE%TC"))).ToList())
                             {
                                 s = RipetiCarattere(s, ' ', 8) + "<RiferimentoNumeroLinea>" + regr.NRigaR + "</RiferimentoNumeroLinea>" + riga;
                                 // The follow-on lines of each row are referenced with the same
@@ -1114,7 +1113,7 @@ namespace Welsavio.FatturaElettronicaCreaXml
                         //***** DATI DE RAEE *****
                         if (db.DatiAzienda.NSerie != "00001110")
                         {
-                            if (db.RigheDoc[i].Imp_RAEE > 0)
+                            if (db.RigheDoc[i].Imp_RAEE != 0)
                             {
                                 contaNrigaR++;
 
@@ -1144,13 +1143,13 @@ namespace Welsavio.FatturaElettronicaCreaXml
                         if (db.RigheDoc[i].CausRiga == "R" || db.RigheDoc[i].CausRiga == "I")
                         {
                             // The storno line follows the row's CONAI and RAEE lines. Its
-                            // description cites contaNrigaR - 1, the line immediately before it.
+                            // description cites the gift row's own number, NRigaR.
                             contaNrigaR++;
 
                             s = RipetiCarattere(s, ' ', 6) + "<DettaglioLinee>" + riga;
                             s = RipetiCarattere(s, ' ', 8) + "<NumeroLinea>" + contaNrigaR.ToString() + "</NumeroLinea>" + riga;
                             s = RipetiCarattere(s, ' ', 8) + "<TipoCessionePrestazione>AB</TipoCessionePrestazione>" + riga;
-                            s = RipetiCarattere(s, ' ', 8) + "<Descrizione>STORNO OMAGGIO RIGA " + (contaNrigaR - 1).ToString() + "</Descrizione>" + riga;
+                            s = RipetiCarattere(s, ' ', 8) + "<Descrizione>STORNO OMAGGIO RIGA " + db.RigheDoc[i].NRigaR.ToString() + "</Descrizione>" + riga;
                             s = RipetiCarattere(s, ' ', 8) + "<Quantita>1.00</Quantita>" + riga;
                             if (db.RigheDoc[i].CausRiga == "I")
                             {
@@ -1300,8 +1299,8 @@ namespace Welsavio.FatturaElettronicaCreaXml
                 s = RipetiCarattere(s, ' ', 6) + "<DettaglioLinee>" + riga;
                 s = RipetiCarattere(s, ' ', 8) + "<NumeroLinea>" + contaNrigaR.ToString() + "</NumeroLinea>" + riga;
                 s = RipetiCarattere(s, ' ', 8) + "<TipoCessionePrestazione>AC</TipoCessionePrestazione>" + riga;
-                // The free-text description is used both as Descrizione and, with #SP99#, as
-                // RiferimentoTesto.
+                // The free-text description is used both as Descrizione and, cut so that it fits
+                // the 60 characters with #SP99#, as RiferimentoTesto.
                 s = RipetiCarattere(s, ' ', 8) + "<Descrizione>" + XMLEscape(db.Sp_Altro1_Descrizione, 1000) + "</Descrizione>" + riga;
                 s = RipetiCarattere(s, ' ', 8) + "<PrezzoUnitario>" + FormattaNumero(db.Sp_Altro1) + "</PrezzoUnitario>" + riga;
                 s = RipetiCarattere(s, ' ', 8) + "<PrezzoTotale>" + FormattaNumero(db.Sp_Altro1) + "</PrezzoTotale>" + riga;
@@ -1310,7 +1309,7 @@ namespace Welsavio.FatturaElettronicaCreaXml
                     s = RipetiCarattere(s, ' ', 8) + "<Natura>" + db.Sp_Altro1_Natura + "</Natura>" + riga;
                 s = RipetiCarattere(s, ' ', 8) + "<AltriDatiGestionali>" + riga;
                 s = RipetiCarattere(s, ' ', 10) + "<TipoDato>AswSpAcces</TipoDato>" + riga;
-                s = RipetiCarattere(s, ' ', 10) + "<RiferimentoTesto>" + XMLEscape(db.Sp_Altro1_Descrizione, 1000) + " #SP99#</RiferimentoTesto>" + riga;
+                s = RipetiCarattere(s, ' ', 10) + "<RiferimentoTesto>" + XMLEscape(db.Sp_Altro1_Descrizione, 53) + " #SP99#</RiferimentoTesto>" + riga;
                 s = RipetiCarattere(s, ' ', 8) + "</AltriDatiGestionali>" + riga;
                 s = RipetiCarattere(s, ' ', 6) + "</DettaglioLinee>" + riga;
             }
@@ -1329,7 +1328,7 @@ namespace Welsavio.FatturaElettronicaCreaXml
                     s = RipetiCarattere(s, ' ', 8) + "<Natura>" + db.Sp_Altro2_Natura + "</Natura>" + riga;
                 s = RipetiCarattere(s, ' ', 8) + "<AltriDatiGestionali>" + riga;
                 s = RipetiCarattere(s, ' ', 10) + "<TipoDato>AswSpAcces</TipoDato>" + riga;
-                s = RipetiCarattere(s, ' ', 10) + "<RiferimentoTesto>" + XMLEscape(db.Sp_Altro2_Descrizione, 1000) + " #SP99#</RiferimentoTesto>" + riga;
+                s = RipetiCarattere(s, ' ', 10) + "<RiferimentoTesto>" + XMLEscape(db.Sp_Altro2_Descrizione, 53) + " #SP99#</RiferimentoTesto>" + riga;
                 s = RipetiCarattere(s, ' ', 8) + "</AltriDatiGestionali>" + riga;
                 s = RipetiCarattere(s, ' ', 6) + "</DettaglioLinee>" + riga;
             }
@@ -1543,7 +1542,7 @@ namespace Welsavio.FatturaElettronicaCreaXml
                 for (int j = 0; j < db.ScadenzeDoc.Count(); j++)
                 {
                     s = RipetiCarattere(s, ' ', 6) + "<DettaglioPagamento>" + riga; ;
-                    s = RipetiCarattere(s, ' ', 8) + "<Beneficiario>" + XMLEscape(db.DatiAzienda.RagioneSociale, 200) + "</Beneficiario>" + riga;
+                    s = RipetiCarattere(s, ' ', 8) + "<Beneficiario>" + XMLEscape(db.TipoAnag == 1 ? db.RagioneSociale : db.DatiAzienda.RagioneSociale, 200) + "</Beneficiario>" + riga;
                     s = RipetiCarattere(s, ' ', 8) + "<ModalitaPagamento>" + db.CodPagPA + "</ModalitaPagamento>" + riga;
 
                     // The month-end option refers terms to the last day of the document month,

@@ -77,18 +77,18 @@ namespace Welsavio.FatturaElettronicaCreaXml
                             }
                         }
                         if (!string.IsNullOrWhiteSpace(EleDatiAggiuntivi[j].Ndocumento))
-                            xml = RipetiCarattere(xml, ' ', 8) + "<IdDocumento>" + EleDatiAggiuntivi[j].Ndocumento + "</IdDocumento>" + ni;
+                            xml = RipetiCarattere(xml, ' ', 8) + "<IdDocumento>" + XMLEscape(EleDatiAggiuntivi[j].Ndocumento, 20) + "</IdDocumento>" + ni;
                         // DateTime.MinValue stands for "no date" and suppresses the Data element.
                         if (EleDatiAggiuntivi[j].DataDocumento > DateTime.MinValue)
                             xml = RipetiCarattere(xml, ' ', 8) + "<Data>" + EleDatiAggiuntivi[j].DataDocumento.ToString("yyyy-MM-dd") + "</Data>" + ni;
                         if (!string.IsNullOrWhiteSpace(EleDatiAggiuntivi[j].NumItem))
-                            xml = RipetiCarattere(xml, ' ', 8) + "<NumItem>" + EleDatiAggiuntivi[j].NumItem + "</NumItem>" + ni;
+                            xml = RipetiCarattere(xml, ' ', 8) + "<NumItem>" + XMLEscape(EleDatiAggiuntivi[j].NumItem, 20) + "</NumItem>" + ni;
                         if (!string.IsNullOrWhiteSpace(EleDatiAggiuntivi[j].CodiceCommessaConvenzione))
-                            xml = RipetiCarattere(xml, ' ', 8) + "<CodiceCommessaConvenzione>" + EleDatiAggiuntivi[j].CodiceCommessaConvenzione + "</CodiceCommessaConvenzione>" + ni;
+                            xml = RipetiCarattere(xml, ' ', 8) + "<CodiceCommessaConvenzione>" + XMLEscape(EleDatiAggiuntivi[j].CodiceCommessaConvenzione, 100) + "</CodiceCommessaConvenzione>" + ni;
                         if (!string.IsNullOrWhiteSpace(EleDatiAggiuntivi[j].CodiceCUP))
-                            xml = RipetiCarattere(xml, ' ', 8) + "<CodiceCUP>" + EleDatiAggiuntivi[j].CodiceCUP + "</CodiceCUP>" + ni;
+                            xml = RipetiCarattere(xml, ' ', 8) + "<CodiceCUP>" + XMLEscape(EleDatiAggiuntivi[j].CodiceCUP, 15) + "</CodiceCUP>" + ni;
                         if (!string.IsNullOrWhiteSpace(EleDatiAggiuntivi[j].CodiceCIG))
-                            xml = RipetiCarattere(xml, ' ', 8) + "<CodiceCIG>" + EleDatiAggiuntivi[j].CodiceCIG + "</CodiceCIG>" + ni;
+                            xml = RipetiCarattere(xml, ' ', 8) + "<CodiceCIG>" + XMLEscape(EleDatiAggiuntivi[j].CodiceCIG, 15) + "</CodiceCIG>" + ni;
                    }
 
                     switch (tipo)

@@ -100,11 +100,11 @@ namespace Welsavio.FatturaElettronicaCreaXml
             }
 
             // PECDestinatario is written only for private non-intermediary recipients when
-            // TipoAnag is 0. It is written even when db.PEC is empty.
+            // TipoAnag is 0, and only when db.PEC is filled.
             if (db.TipoAnag == 0)
             {
                 if (db.TipoSoggettoPA != TestataDoc.TipoSoggettoFattEl.PubblicaAmministrazione)
-                    if (!(db.TipoSoggettoPA == TestataDoc.TipoSoggettoFattEl.Intermediario)) sb.Append(Spazi(6) + "<PECDestinatario>" + db.PEC + "</PECDestinatario>" + ac);
+                    if (!(db.TipoSoggettoPA == TestataDoc.TipoSoggettoFattEl.Intermediario) && !string.IsNullOrWhiteSpace(db.PEC)) sb.Append(Spazi(6) + "<PECDestinatario>" + db.PEC + "</PECDestinatario>" + ac);
             }
 
 
@@ -477,11 +477,11 @@ namespace Welsavio.FatturaElettronicaCreaXml
                 sb.Append(Spazi(8) + "</ScontoMaggiorazione>" + ac);
             }
             sb.Append(Spazi(8) + "<ImportoTotaleDocumento>" + FormattaNumero(db.Totdoc) + "</ImportoTotaleDocumento>" + ac);
-            if (!string.IsNullOrEmpty(db.CausVendita)) sb.Append(Spazi(8) + "<Causale>" + db.CausVendita + "</Causale>" + ac);
+            if (!string.IsNullOrEmpty(db.CausVendita)) sb.Append(Spazi(8) + "<Causale>" + XMLEscape(db.CausVendita, 200) + "</Causale>" + ac);
             if (db.CausaleFE != null)
             {
                 for (int i = 0; i < db.CausaleFE.Count(); i++)
-                    sb.Append(Spazi(8) + "<Causale>" + db.CausaleFE[i].Testo1 + "</Causale>" + ac);
+                    sb.Append(Spazi(8) + "<Causale>" + XMLEscape(db.CausaleFE[i].Testo1, 200) + "</Causale>" + ac);
             }
             sb.Append(Spazi(6) + "</DatiGeneraliDocumento>" + ac);
 
@@ -497,15 +497,14 @@ namespace Welsavio.FatturaElettronicaCreaXml
             // Lines with no description, and lines whose code starts with %FE%TC, are skipped here
             // and in every later pass.
             for (int i = 0; i < db.RigheDoc.Count(); i++)
-                if (!string.IsNullOrEmpty(db.RigheDoc[i].Descrizione))
+                if (!string.IsNullOrWhiteSpace(db.RigheDoc[i].Descrizione))
                     if (string.IsNullOrWhiteSpace(db.RigheDoc[i].Codart) || !db.RigheDoc[i].Codart.StartsWith("%FE%TC"))
                     {
                         sec_RigaAdd++;
                         db.RigheDoc[i].NRigaR = sec_RigaAdd;
                         if (db.RigheDoc[i].Conai_Totale != 0) sec_RigaAdd++;
-                        // RAEE reserves a number whenever Imp_RAEE is non-zero, while the detail
-                        // loop writes the RAEE line only when it is greater than zero. A negative
-                        // RAEE amount therefore leaves a gap in the numbering.
+                        // RAEE reserves a number whenever Imp_RAEE is non-zero, as the detail loop
+                        // writes the RAEE line.
                         if (db.DatiAzienda.NSerie != "00001110") if (db.RigheDoc[i].Imp_RAEE != 0) sec_RigaAdd++;
                         if (db.RigheDoc[i].CausRiga == "R" | db.RigheDoc[i].CausRiga == "I") sec_RigaAdd++;
                     }
@@ -522,7 +521,7 @@ namespace Welsavio.FatturaElettronicaCreaXml
             {
                 #region DATI ORDINE ACQUISTO
                 for (int i = 0; i < db.RigheDoc.Count(); i++)
-                    if (!string.IsNullOrEmpty(db.RigheDoc[i].Descrizione))
+                    if (!string.IsNullOrWhiteSpace(db.RigheDoc[i].Descrizione))
                         if (string.IsNullOrWhiteSpace(db.RigheDoc[i].Codart) || !db.RigheDoc[i].Codart.StartsWith("%FE%TC"))
                         {
                             if (!string.IsNullOrWhiteSpace(db.RigheDoc[i].VsOrdineNumero))
@@ -550,10 +549,7 @@ namespace Welsavio.FatturaElettronicaCreaXml
                                     sb.Append(Spazi(8) + "<NumItem>" + db.RigheDoc[i].NRigaOrdine + "</NumItem>" + ac);
                                     sb.Append(Spazi(6) + "</DatiOrdineAcquisto>" + ac);
                                 }
-                                // This branch tests Imp_RAEE without the NSerie check used in the
-                                // first pass. When NSerie is "00001110", this can number a line
-                                // that was never reserved.
-                                if (db.RigheDoc[i].Imp_RAEE != 0)
+                                if (db.DatiAzienda.NSerie != "00001110" && db.RigheDoc[i].Imp_RAEE != 0)
                                 {
                                     sec_Riga++;
                                     sb.Append(Spazi(6) + "<DatiOrdineAcquisto>" + ac);
@@ -603,7 +599,7 @@ namespace Welsavio.FatturaElettronicaCreaXml
                     if (!string.IsNullOrWhiteSpace(listagg[i].Ndocumento))
                     {
                         sb = sb.Append(Spazi(6) + "<DatiDDT>" + ac);
-                        sb.Append(Spazi(8) + "<NumeroDDT>" + listagg[i].Ndocumento + "</NumeroDDT>" + ac);
+                        sb.Append(Spazi(8) + "<NumeroDDT>" + XMLEscape(listagg[i].Ndocumento, 20) + "</NumeroDDT>" + ac);
                         if (listagg[i].DataDocumento > DateTime.MinValue) sb.Append(Spazi(8) + "<DataDDT>" + listagg[i].DataDocumento.ToString("yyyy-MM-dd") + "</DataDDT>" + ac);
 
                         if (!string.IsNullOrWhiteSpace(listagg[i].RifNRiga))
@@ -648,7 +644,7 @@ namespace Welsavio.FatturaElettronicaCreaXml
                         // note. A single note then applies to the whole document.
                         if (ddts.Count > 1)
                         {
-                            var fs = db.RigheDoc.Where(p => p.NDdt == R.NDdt).ToList();
+                            var fs = db.RigheDoc.Where(p => p.NDdt == R.NDdt && !string.IsNullOrWhiteSpace(p.Descrizione) && (string.IsNullOrWhiteSpace(p.Codart) || !p.Codart.StartsWith("%FE%TC"))).ToList();
                             foreach (var Riga in fs)
                             {
                                 // RiferimentoNumeroLinea di versioni precedenti
@@ -888,7 +884,7 @@ namespace Welsavio.FatturaElettronicaCreaXml
                             {
                                 sb.Append(Spazi(8) + "<AltriDatiGestionali>" + ac);
                                 sb.Append(Spazi(10) + "<TipoDato>INTENTO</TipoDato>" + ac);
-                                sb.Append(Spazi(10) + "<RiferimentoTesto>" + db.Dichiarazioni_Intento[p].Testo1 + "</RiferimentoTesto>" + ac);
+                                sb.Append(Spazi(10) + "<RiferimentoTesto>" + XMLEscape(db.Dichiarazioni_Intento[p].Testo1, 60) + "</RiferimentoTesto>" + ac);
                                 if (db.Dichiarazioni_Intento[p].Data1 > DateTime.MinValue)
                                     sb.Append(Spazi(10) + "<RiferimentoData>" + db.Dichiarazioni_Intento[p].Data1.ToString("yyyy-MM-dd") + "</RiferimentoData>" + ac);
                                 sb.Append(Spazi(8) + "</AltriDatiGestionali>" + ac);
@@ -987,7 +983,7 @@ namespace Welsavio.FatturaElettronicaCreaXml
 
                     if (db.DatiAzienda.NSerie != "00001110")
                     {
-                        if (db.RigheDoc[i].Imp_RAEE > 0)
+                        if (db.RigheDoc[i].Imp_RAEE != 0)
                         {
                             sec_RigaAdd++;
                             sb.Append(Spazi(6) + "<DettaglioLinee>" + ac);
@@ -1016,10 +1012,8 @@ namespace Welsavio.FatturaElettronicaCreaXml
                         sb.Append(Spazi(6) + "<DettaglioLinee>" + ac);
                         sb.Append(Spazi(8) + "<NumeroLinea>" + sec_RigaAdd + "</NumeroLinea>" + ac);
                         sb.Append(Spazi(8) + "<TipoCessionePrestazione>AB</TipoCessionePrestazione>" + ac);
-                        // The description refers to the line just before this one, which is the
-                        // last derived line (or the gift line itself), not necessarily the gift
-                        // line.
-                        sb.Append(Spazi(8) + "<Descrizione>STORNO OMAGGIO RIGA " + (sec_RigaAdd - 1) + "</Descrizione>" + ac);
+                        // The description names the gift line that is reversed.
+                        sb.Append(Spazi(8) + "<Descrizione>STORNO OMAGGIO RIGA " + db.RigheDoc[i].NRigaR + "</Descrizione>" + ac);
                         sb.Append(Spazi(8) + "<Quantita>1.00</Quantita>" + ac);
                         if (db.RigheDoc[i].CausRiga == "I")
                         {
@@ -1165,7 +1159,7 @@ namespace Welsavio.FatturaElettronicaCreaXml
                 if (!string.IsNullOrWhiteSpace(db.Sp_Altro1_Natura)) sb.Append(Spazi(8) + "<Natura>" + db.Sp_Altro1_Natura + "</Natura>" + ac);
                 sb.Append(Spazi(8) + "<AltriDatiGestionali>" + ac);
                 sb.Append(Spazi(10) + "<TipoDato>AswSpAcces</TipoDato>" + ac);
-                sb.Append(Spazi(10) + "<RiferimentoTesto>" + XMLEscape(db.Sp_Altro1_Descrizione, 1000) + " #SP99#</RiferimentoTesto>" + ac);
+                sb.Append(Spazi(10) + "<RiferimentoTesto>" + XMLEscape(db.Sp_Altro1_Descrizione, 53) + " #SP99#</RiferimentoTesto>" + ac);
                 sb.Append(Spazi(8) + "</AltriDatiGestionali>" + ac);
                 sb.Append(Spazi(6) + "</DettaglioLinee>" + ac);
                 #endregion
@@ -1184,7 +1178,7 @@ namespace Welsavio.FatturaElettronicaCreaXml
                 if (!string.IsNullOrWhiteSpace(db.Sp_Altro2_Natura)) sb.Append(Spazi(8) + "<Natura>" + db.Sp_Altro2_Natura + "</Natura>" + ac);
                 sb.Append(Spazi(8) + "<AltriDatiGestionali>" + ac);
                 sb.Append(Spazi(10) + "<TipoDato>AswSpAcces</TipoDato>" + ac);
-                sb.Append(Spazi(10) + "<RiferimentoTesto>" + XMLEscape(db.Sp_Altro2_Descrizione, 1000) + " #SP99#</RiferimentoTesto>" + ac);
+                sb.Append(Spazi(10) + "<RiferimentoTesto>" + XMLEscape(db.Sp_Altro2_Descrizione, 53) + " #SP99#</RiferimentoTesto>" + ac);
                 sb.Append(Spazi(8) + "</AltriDatiGestionali>" + ac);
                 sb.Append(Spazi(6) + "</DettaglioLinee>" + ac);
                 #endregion
@@ -1428,7 +1422,7 @@ namespace Welsavio.FatturaElettronicaCreaXml
                     sb.Append(Spazi(6) + "<DettaglioPagamento>" + ac);
 
                     //  Nuova regola dal 01/06/2023 ai sensi del provvedimento 99226 del 29/06/2000
-                    sb.Append(Spazi(8) + "<Beneficiario>" + XMLEscape(db.DatiAzienda.RagioneSociale, 200) + "</Beneficiario>" + ac);
+                    sb.Append(Spazi(8) + "<Beneficiario>" + XMLEscape(db.TipoAnag == 1 ? db.RagioneSociale : db.DatiAzienda.RagioneSociale, 200) + "</Beneficiario>" + ac);
 
                     sb.Append(Spazi(8) + "<ModalitaPagamento>" + db.CodPagPA + "</ModalitaPagamento>" + ac);
                     // With Finemese the payment terms start from the last day of the document's

@@ -116,6 +116,12 @@ namespace Welsavio.FatturaElettronicaCreaXml.Tests
             fattura.Cognome = "Rossi";
             Assert.Null(fattura.ControlloDatiFattura(fattura));
             Assert.Equal("0000000", Testo(Xml(fattura), "FatturaElettronicaHeader/DatiTrasmissione/CodiceDestinatario"));
+
+            // A private customer with no PEC address gets no empty PECDestinatario.
+            fattura.TipoSoggettoPA = TestataDoc.TipoSoggettoFattEl.NonGestito;
+            XElement trasmissione = Xml(fattura).Element("FatturaElettronicaHeader").Element("DatiTrasmissione");
+            Assert.Equal("0000000", trasmissione.Element("CodiceDestinatario").Value);
+            Assert.Null(trasmissione.Element("PECDestinatario"));
         }
 
         [Fact]
@@ -165,12 +171,21 @@ namespace Welsavio.FatturaElettronicaCreaXml.Tests
             TestataDoc fattura = Fattura();
             fattura.RigheDoc[0].Descrizione = "Viti & bulloni <M8> \"zincati\" – città ✓";
             fattura.RigheDoc[0].Um = "m²";
+            fattura.CausVendita = "Reso & cambio <merce> " + new string('x', 250);
+            fattura.Sp_Altro1 = 5;
+            fattura.Sp_Altro1_Aliquota = 0.22;
+            fattura.Sp_Altro1_Descrizione = "Spese di imballo & confezionamento speciale per merce fragile";
 
-            XElement linea = Xml(fattura).Element("FatturaElettronicaBody").Element("DatiBeniServizi").Element("DettaglioLinee");
+            XElement body = Xml(fattura).Element("FatturaElettronicaBody");
+            XElement linea = body.Element("DatiBeniServizi").Element("DettaglioLinee");
 
             // Latin-1 letters stay in Descrizione; the unit of measure accepts Basic Latin only.
             Assert.Equal("Viti & bulloni <M8> \"zincati\"   città  ", linea.Element("Descrizione").Value);
             Assert.Equal("m ", linea.Element("UnitaMisura").Value);
+            // Causale holds at most 200 characters; RiferimentoTesto at most 60, its #SP99# code included.
+            Assert.Equal(fattura.CausVendita.Substring(0, 200), Testo(body, "DatiGenerali/DatiGeneraliDocumento/Causale"));
+            string altro = body.Descendants("RiferimentoTesto").Single(e => e.Value.EndsWith(" #SP99#")).Value;
+            Assert.Equal("Spese di imballo & confezionamento speciale per merce #SP99#", altro);
         }
 
         [Fact]
@@ -189,8 +204,8 @@ namespace Welsavio.FatturaElettronicaCreaXml.Tests
             fattura.ElencoDatiAggiuntivi = new ElencoDatiAggiuntivi
             {
                 new DatiAggiuntivi { Tipo = 0, Ndocumento = "ORD-7", DataDocumento = new DateTime(2026, 3, 1), RifNRiga = "2,x,9", CodiceCIG = "CIG123" },
-                new DatiAggiuntivi { Tipo = 1, Ndocumento = "CONTR-1" },
-                new DatiAggiuntivi { Tipo = 5, Ndocumento = "DDT-3", DataDocumento = new DateTime(2026, 3, 10), RifNRiga = "1" },
+                new DatiAggiuntivi { Tipo = 1, Ndocumento = "CONTR-1", NumItem = "R&D <1>" },
+                new DatiAggiuntivi { Tipo = 5, Ndocumento = "DDT&3", DataDocumento = new DateTime(2026, 3, 10), RifNRiga = "1" },
                 new DatiAggiuntivi { Tipo = 6, RifNRiga = "2" },
             };
 
@@ -202,7 +217,8 @@ namespace Welsavio.FatturaElettronicaCreaXml.Tests
             Assert.Equal("2026-03-01", ordine.Element("Data").Value);
             Assert.Equal("CIG123", ordine.Element("CodiceCIG").Value);
             Assert.Equal("CONTR-1", Testo(generali, "DatiContratto/IdDocumento"));
-            Assert.Equal("DDT-3", Testo(generali, "DatiDDT/NumeroDDT"));
+            Assert.Equal("R&D <1>", Testo(generali, "DatiContratto/NumItem"));
+            Assert.Equal("DDT&3", Testo(generali, "DatiDDT/NumeroDDT"));
             Assert.Equal("1", Testo(generali, "DatiDDT/RiferimentoNumeroLinea"));
             Assert.Equal("2", Testo(generali, "DatiSAL/RiferimentoFase"));
             Assert.Equal(new[] { "DatiGeneraliDocumento", "DatiOrdineAcquisto", "DatiContratto", "DatiSAL", "DatiDDT" },
