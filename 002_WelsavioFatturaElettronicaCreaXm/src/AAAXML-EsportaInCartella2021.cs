@@ -23,7 +23,7 @@ namespace Welsavio.FatturaElettronicaCreaXml
             string s = "";
             // contaNrigaR is reused for three jobs: the numbering pass, the order references, and
             // the detail lines. Each phase resets it or reloads it from NRigaR before use. n only
-            // receives throwaway values, including the TryParse output in the delivery-note block.
+            // receives the TryParse output in the delivery-note block.
             int n = 0, contaNrigaR;
             string limitato;
 
@@ -579,20 +579,19 @@ namespace Welsavio.FatturaElettronicaCreaXml
                 {
                     if (String.IsNullOrWhiteSpace(db.RigheDoc[i].Codart) || !db.RigheDoc[i].Codart.StartsWith("%FE%TC"))  //anticipo fattura da acconto fattura
                     {
-                        n = contaNrigaR;
                         // A row takes the next number. Each extra line the detail loop will emit
                         // after it consumes one more. Example: a row with CONAI and a storno gets
                         // 1, CONAI takes 2, storno 3, and the next row starts at 4.
                         db.RigheDoc[i].NRigaR = ++contaNrigaR;
                         //conai
                         if (db.RigheDoc[i].Conai_Totale != 0)
-                            n = contaNrigaR++;
+                            contaNrigaR++;
                         //dati raee
                         if (db.DatiAzienda.NSerie != "00001110")
                             if (db.RigheDoc[i].Imp_RAEE != 0)
-                                n = contaNrigaR++;
+                                contaNrigaR++;
                         //storni quando rr o ii
-                        if (db.RigheDoc[i].CausRiga == "R" | db.RigheDoc[i].CausRiga == "I") n = contaNrigaR++;
+                        if (db.RigheDoc[i].CausRiga == "R" | db.RigheDoc[i].CausRiga == "I") contaNrigaR++;
                     }
                 }
             }
@@ -700,7 +699,7 @@ namespace Welsavio.FatturaElettronicaCreaXml
                     // opened and closed inside the Ndocumento branch.
                     if (!String.IsNullOrWhiteSpace(reg_ddt_list[i].Ndocumento))
                     {
-                        s = s = RipetiCarattere(s, ' ', 6) + "<DatiDDT>" + riga;
+                        s = RipetiCarattere(s, ' ', 6) + "<DatiDDT>" + riga;
                         s = RipetiCarattere(s, ' ', 8) + "<NumeroDDT>" + XMLEscape(reg_ddt_list[i].Ndocumento, 20) + "</NumeroDDT>" + riga;
                         if (reg_ddt_list[i].DataDocumento > DateTime.MinValue)
                             s = RipetiCarattere(s, ' ', 8) + "<DataDDT>" + reg_ddt_list[i].DataDocumento.ToString("yyyy-MM-dd") + "</DataDDT>" + riga;
@@ -714,14 +713,14 @@ namespace Welsavio.FatturaElettronicaCreaXml
                             {
                                 if (int.TryParse(rifRighe[r], out n))
                                 {
-                                    var righetemp = db.RigheDoc.Where(x => x.NRiga == Convert.ToInt32(rifRighe[r])).ToList();
-                                    if (righetemp.Count > 0)
-                                        s = RipetiCarattere(s, ' ', 8) + "<RiferimentoNumeroLinea>" + righetemp[0].NRigaR + "</RiferimentoNumeroLinea>" + riga;
+                                    var righe = db.RigheDoc.Where(x => x.NRiga == Convert.ToInt32(rifRighe[r])).ToList();
+                                    if (righe.Count > 0)
+                                        s = RipetiCarattere(s, ' ', 8) + "<RiferimentoNumeroLinea>" + righe[0].NRigaR + "</RiferimentoNumeroLinea>" + riga;
                                 }
 
                             }
                         }
-                        s = s = RipetiCarattere(s, ' ', 6) + "</DatiDDT>" + riga;
+                        s = RipetiCarattere(s, ' ', 6) + "</DatiDDT>" + riga;
                     }
 
                 }
@@ -759,7 +758,7 @@ namespace Welsavio.FatturaElettronicaCreaXml
                                 //conai
                                 if (regr.Conai_Totale != 0)
                                 {
-                                    n = ++contaNrigaR;
+                                    ++contaNrigaR;
                                     s = RipetiCarattere(s, ' ', 8) + "<RiferimentoNumeroLinea>" + contaNrigaR.ToString() + "</RiferimentoNumeroLinea>" + riga;
                                 }
                                 //dati raee
@@ -767,14 +766,14 @@ namespace Welsavio.FatturaElettronicaCreaXml
                                 {
                                     if (regr.Imp_RAEE != 0)
                                     {
-                                        n = ++contaNrigaR;
+                                        ++contaNrigaR;
                                         s = RipetiCarattere(s, ' ', 8) + "<RiferimentoNumeroLinea>" + contaNrigaR.ToString() + "</RiferimentoNumeroLinea>" + riga;
                                     }
                                 }
                                 //storni quando rr o ii
                                 if (regr.CausRiga == "R" | regr.CausRiga == "I")
                                 {
-                                    n = ++contaNrigaR;
+                                    ++contaNrigaR;
                                     s = RipetiCarattere(s, ' ', 8) + "<RiferimentoNumeroLinea>" + contaNrigaR.ToString() + "</RiferimentoNumeroLinea>" + riga;
                                 }
                             }
@@ -1424,24 +1423,22 @@ namespace Welsavio.FatturaElettronicaCreaXml
             }
 
             //***** DATI RIEPILOGO *****
-            double tota = 0;
-            double totb = 0;
-            double totscsp;
+            double sec_Imponibile = 0;
+            double sec_Aliquota;
 
             // One summary per rate entry. Entries after the first are skipped when their DesIva is
             // blank; the first is always written.
             for (int j = 0; j < db.AliquoteIvaDoc.Count(); j++)
             {
-                tota = db.AliquoteIvaDoc[j].Imponibile;
-                totb = db.AliquoteIvaDoc[j].Imposta;
+                sec_Imponibile = db.AliquoteIvaDoc[j].Imponibile;
                 if (!String.IsNullOrWhiteSpace(db.AliquoteIvaDoc[j].DesIva) || j == 0)
                 {
-                    totscsp = 0;
+                    sec_Aliquota = 0;
                     s = RipetiCarattere(s, ' ', 6) + "<DatiRiepilogo>" + riga;
                     //***** NEL CASO DI OMAGGI SENZA STORNO VA MESSO 0% *****
                     if (String.IsNullOrWhiteSpace(db.AliquoteIvaDoc[j].Omaggi) || db.AliquoteIvaDoc[j].Omaggi == "M" || db.AliquoteIvaDoc[j].Omaggi == "V" || db.AliquoteIvaDoc[j].Omaggi == "S" || db.AliquoteIvaDoc[j].Omaggi == "O")
                     {
-                        totscsp = db.AliquoteIvaDoc[j].Aliquota;
+                        sec_Aliquota = db.AliquoteIvaDoc[j].Aliquota;
                         s = RipetiCarattere(s, ' ', 8) + "<AliquotaIVA>" + FormattaNumero(db.AliquoteIvaDoc[j].Aliquota * 100) + "</AliquotaIVA>" + riga;
                         if (!String.IsNullOrWhiteSpace(db.AliquoteIvaDoc[j].NaturaPA))
                         {
@@ -1450,55 +1447,54 @@ namespace Welsavio.FatturaElettronicaCreaXml
                     }
                     else
                     {
-                        totscsp = 0;
+                        sec_Aliquota = 0;
                         s = RipetiCarattere(s, ' ', 8) + "<AliquotaIVA>" + FormattaNumero(0) + "</AliquotaIVA>" + riga;
                         s = RipetiCarattere(s, ' ', 8) + "<Natura>N2.2</Natura>" + riga;
                     }
 
                     //AGGIUNGI SE SPESE O BOLLI HANNO QUESTA CODIVA
-                    double imp;
-                    imp = 0;
+                    double importoNonSoggettiIva = 0;
                     // Accessory expenses, CONAI and RAEE sharing this VAT code are summed into
                     // SpeseAccessorie. They must match the AC lines emitted above.
                     if (db.Sp_Incasso_CodIva == db.AliquoteIvaDoc[j].CodIva)
                     {
-                        imp = imp + db.Sp_Incasso;
+                        importoNonSoggettiIva += db.Sp_Incasso;
                     }
                     if (db.Sp_Bolli_CodIva == db.AliquoteIvaDoc[j].CodIva)
                     {
-                        imp = imp + db.Sp_Bolli;
+                        importoNonSoggettiIva += db.Sp_Bolli;
                     }
                     if (db.Sp_Trasporto_CodIva == db.AliquoteIvaDoc[j].CodIva)
                     {
-                        imp = imp + db.Sp_Trasporto;
+                        importoNonSoggettiIva += db.Sp_Trasporto;
                     }
                     if (db.Sp_Altro1_CodIva == db.AliquoteIvaDoc[j].CodIva)
                     {
-                        imp = imp + db.Sp_Altro1;
+                        importoNonSoggettiIva += db.Sp_Altro1;
                     }
                     if (db.Sp_Altro2_CodIva == db.AliquoteIvaDoc[j].CodIva)
                     {
-                        imp = imp + db.Sp_Altro2;
+                        importoNonSoggettiIva += db.Sp_Altro2;
                     }
                     for (int r = 0; r < db.RigheDoc.Count(); r++)
                         if ((db.RigheDoc[r].Conai_Totale != 0 || db.RigheDoc[r].Imp_RAEE != 0) && db.RigheDoc[r].Codiva == db.AliquoteIvaDoc[j].CodIva)
                         {
-                            imp = imp + db.RigheDoc[r].Conai_Totale;
+                            importoNonSoggettiIva += db.RigheDoc[r].Conai_Totale;
                             if (db.DatiAzienda.NSerie != "00001110")
                             {
                                 // RAEE is added per unit times quantity, consistent with the RAEE
                                 // line's PrezzoTotale.
-                                imp = imp + db.RigheDoc[r].Imp_RAEE * db.RigheDoc[r].Quantità;    //solo se la quantità è per ogni quantità
+                                importoNonSoggettiIva += db.RigheDoc[r].Imp_RAEE * db.RigheDoc[r].Quantità;    //solo se la quantità è per ogni quantità
                             }
                         }
 
-                    if (imp != 0)
+                    if (importoNonSoggettiIva != 0)
                     {
-                        s = RipetiCarattere(s, ' ', 8) + "<SpeseAccessorie>" + FormattaNumero(Math.Round(imp, 2, MidpointRounding.AwayFromZero)) + "</SpeseAccessorie>" + riga;
+                        s = RipetiCarattere(s, ' ', 8) + "<SpeseAccessorie>" + FormattaNumero(Math.Round(importoNonSoggettiIva, 2, MidpointRounding.AwayFromZero)) + "</SpeseAccessorie>" + riga;
                     }
                     // The taxable amount comes from the precomputed summary, not from re-adding
                     // the lines above.
-                    s = RipetiCarattere(s, ' ', 8) + "<ImponibileImporto>" + FormattaNumero(((decimal)tota)) + "</ImponibileImporto>" + riga; //solo se non esente
+                    s = RipetiCarattere(s, ' ', 8) + "<ImponibileImporto>" + FormattaNumero((decimal)sec_Imponibile) + "</ImponibileImporto>" + riga; //solo se non esente
 
                     if (String.IsNullOrWhiteSpace(db.AliquoteIvaDoc[j].Omaggi) || db.AliquoteIvaDoc[j].Omaggi == "M" || db.AliquoteIvaDoc[j].Omaggi == "V" || db.AliquoteIvaDoc[j].Omaggi == "S" || db.AliquoteIvaDoc[j].Omaggi == "O")
                     {
@@ -1509,7 +1505,7 @@ namespace Welsavio.FatturaElettronicaCreaXml
                         {
                             // EsigibilitaIVA is omitted for 0 percent rates. Split payment always
                             // writes S.
-                            if (totscsp > 0)                      //inserisce tag solo per iva >0
+                            if (sec_Aliquota > 0)                      //inserisce tag solo per iva >0
                             {
                                 s = RipetiCarattere(s, ' ', 8) + "<EsigibilitaIVA>" + db.AliquoteIvaDoc[j].EsigibilitaIVA + "</EsigibilitaIVA>" + riga;
                             }

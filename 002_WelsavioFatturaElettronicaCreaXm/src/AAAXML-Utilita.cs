@@ -123,14 +123,11 @@ namespace Welsavio.FatturaElettronicaCreaXml
         /// </summary>
         public static string RipetiCarattere(string stringa, char carattere, int lunghezza)
         {
-            string s = new string(carattere, lunghezza);
-            stringa += s;
-            return (stringa);
+            return stringa + new string(carattere, lunghezza);
         }
         public static string Spazi( int lunghezza)
         {
-            string s = new string(' ', lunghezza);
-            return (s);
+            return new string(' ', lunghezza);
         }
         /// <summary>
         /// Removes spaces and '+' and then truncates, e.g. "+39 0123 456" with maxLength 8 gives
@@ -149,9 +146,7 @@ namespace Welsavio.FatturaElettronicaCreaXml
         /// </summary>
         public static string Hex( int num)
         {
-            int val = num;
-            string hexVal = val.ToString("X");
-            return( hexVal);
+            return num.ToString("X");
         }
         /// <summary>
         /// Always at least two decimals and at most eight, with a dot separator whatever the

@@ -421,7 +421,7 @@ namespace Welsavio.FatturaElettronicaCreaXml
             if (db.RitAccontoImporto != 0)
             {
                 sb.Append(Spazi(8) + "<DatiRitenuta>" + ac);
-                sb.Append(Spazi(10) + "<TipoRitenuta>" + (db.DatiAzienda.PFisica == true ? "RT01" : "RT02") + "</TipoRitenuta>" + ac);
+                sb.Append(Spazi(10) + "<TipoRitenuta>" + (db.DatiAzienda.PFisica ? "RT01" : "RT02") + "</TipoRitenuta>" + ac);
                 sb.Append(Spazi(10) + "<ImportoRitenuta>" + FormattaNumero(db.RitAccontoImporto) + "</ImportoRitenuta>" + ac);
                 sb.Append(Spazi(10) + "<AliquotaRitenuta>" + FormattaNumero(db.RitAccontoPerc * 100) + "</AliquotaRitenuta>" + ac);
                 sb.Append(Spazi(10) + "<CausalePagamento>" + db.DatiAzienda.CausalePagamentoRitAcc + "</CausalePagamento>" + ac);
@@ -598,7 +598,7 @@ namespace Welsavio.FatturaElettronicaCreaXml
                 {
                     if (!string.IsNullOrWhiteSpace(listagg[i].Ndocumento))
                     {
-                        sb = sb.Append(Spazi(6) + "<DatiDDT>" + ac);
+                        sb.Append(Spazi(6) + "<DatiDDT>" + ac);
                         sb.Append(Spazi(8) + "<NumeroDDT>" + XMLEscape(listagg[i].Ndocumento, 20) + "</NumeroDDT>" + ac);
                         if (listagg[i].DataDocumento > DateTime.MinValue) sb.Append(Spazi(8) + "<DataDDT>" + listagg[i].DataDocumento.ToString("yyyy-MM-dd") + "</DataDDT>" + ac);
 
@@ -612,12 +612,12 @@ namespace Welsavio.FatturaElettronicaCreaXml
                             for (int r = 0; r < rifRighe.Count(); r++)
                                 if (int.TryParse(rifRighe[r], out rifn))
                                 {
-                                    var nR = db.RigheDoc.Where(x => x.NRiga == Convert.ToInt32(rifRighe[r])).ToList();
-                                    if (nR.Count > 0) sb.Append(Spazi(8) + "<RiferimentoNumeroLinea>" + nR[0].NRigaR + "</RiferimentoNumeroLinea>" + ac);
+                                    var righe = db.RigheDoc.Where(x => x.NRiga == Convert.ToInt32(rifRighe[r])).ToList();
+                                    if (righe.Count > 0) sb.Append(Spazi(8) + "<RiferimentoNumeroLinea>" + righe[0].NRigaR + "</RiferimentoNumeroLinea>" + ac);
                                 }
                         }
 
-                        sb = sb.Append(Spazi(6) + "</DatiDDT>" + ac);
+                        sb.Append(Spazi(6) + "</DatiDDT>" + ac);
                     }
 
 
@@ -628,24 +628,23 @@ namespace Welsavio.FatturaElettronicaCreaXml
                 // Da altri punti
                 var ddts = db.RigheDoc.Where(a => !string.IsNullOrEmpty(a.TipoDDT)).GroupBy(a => a.NDdt).OrderBy(g => g.Key).
                         Select(g => new { NDdt = g.Key, TipoDDT = g.First().TipoDDT, IdDDT = g.First().IdDDT, DataDDT = g.First().DataDDT }).ToList();
-                ddts.OrderBy(s => s.NDdt);
 
 
-                foreach (var R in ddts)
+                foreach (var ddt in ddts)
                 {
                     // Delivery notes whose type starts with BI are never written.
-                    if (!R.TipoDDT.StartsWith("BI"))
+                    if (!ddt.TipoDDT.StartsWith("BI"))
                     {
                         sb.Append(Spazi(6) + "<DatiDDT>" + ac);
-                        sb.Append(Spazi(8) + "<NumeroDDT>" + R.NDdt + "</NumeroDDT>" + ac);
-                        sb.Append(Spazi(8) + "<DataDDT>" + R.DataDDT.ToString("yyyy-MM-dd") + "</DataDDT>" + ac);
+                        sb.Append(Spazi(8) + "<NumeroDDT>" + ddt.NDdt + "</NumeroDDT>" + ac);
+                        sb.Append(Spazi(8) + "<DataDDT>" + ddt.DataDDT.ToString("yyyy-MM-dd") + "</DataDDT>" + ac);
 
                         // Line references are written only when there is more than one delivery
                         // note. A single note then applies to the whole document.
                         if (ddts.Count > 1)
                         {
-                            var fs = db.RigheDoc.Where(p => p.NDdt == R.NDdt && !string.IsNullOrWhiteSpace(p.Descrizione) && (string.IsNullOrWhiteSpace(p.Codart) || !p.Codart.StartsWith("%FE%TC"))).ToList();
-                            foreach (var Riga in fs)
+                            var righeDdt = db.RigheDoc.Where(p => p.NDdt == ddt.NDdt && !string.IsNullOrWhiteSpace(p.Descrizione) && (string.IsNullOrWhiteSpace(p.Codart) || !p.Codart.StartsWith("%FE%TC"))).ToList();
+                            foreach (var Riga in righeDdt)
                             {
                                 // RiferimentoNumeroLinea di versioni precedenti
                                 sb.Append(Spazi(8) + "<RiferimentoNumeroLinea>" + Riga.NRigaR + "</RiferimentoNumeroLinea>" + ac);
@@ -678,7 +677,7 @@ namespace Welsavio.FatturaElettronicaCreaXml
 
             #endregion
 
-            #region DATitRASPORTO
+            #region DATI TRASPORTO
             // Transport data is written only for TipoFattura 2.
             if (db.TipoFattura == 2)
             {
@@ -1291,7 +1290,6 @@ namespace Welsavio.FatturaElettronicaCreaXml
             // One DatiRiepilogo per VAT rate. An entry with an empty DesIva is written only when
             // it is the first one.
             double sec_Imponibile = 0;
-            double sec_Imposta = 0;
             double sec_Aliquota = 0;
 
 
@@ -1299,7 +1297,6 @@ namespace Welsavio.FatturaElettronicaCreaXml
             for (int i = 0; i < db.AliquoteIvaDoc.Count(); i++)
             {
                 sec_Imponibile = db.AliquoteIvaDoc[i].Imponibile;
-                sec_Imposta = db.AliquoteIvaDoc[i].Imposta;
 
                 if ((!string.IsNullOrWhiteSpace(db.AliquoteIvaDoc[i].DesIva)) || i == 0)
                 {

@@ -336,21 +336,21 @@ namespace Welsavio.FatturaElettronicaCreaXml
         /// </summary>
         public string CreaTracciatoXml(TestataDoc testataDoc)
         {
-            string Recult;
+            string risultato;
             try
             { 
-                Recult = AAAXML.EsportaInCartella2022(testataDoc);
+                risultato = AAAXML.EsportaInCartella2022(testataDoc);
                 // Only clears the local parameter; the caller still holds the object, so
                 // GC.Collect cannot free it.
                 testataDoc = null;
                 GC.Collect();
-                return Recult;
+                return risultato;
             }
             catch (Exception ex)
             {
-                Recult = "ko " + ex.Message;
+                risultato = "ko " + ex.Message;
             }
-            return Recult;
+            return risultato;
         }
         /// <summary>
         /// Overwrites any file already at the path. Exceptions from serializing or writing reach
@@ -358,8 +358,8 @@ namespace Welsavio.FatturaElettronicaCreaXml
         /// </summary>
         public string CreaJson(TestataDoc testataDoc, string PercorsoFileJson)
         {
-            string productsJson = JsonConvert.SerializeObject(testataDoc);
-            System.IO.File.WriteAllText(PercorsoFileJson, productsJson);
+            string json = JsonConvert.SerializeObject(testataDoc);
+            System.IO.File.WriteAllText(PercorsoFileJson, json);
             return "Ok";
         }
     }
