@@ -23,7 +23,7 @@ namespace RegNET
                 return (int)ExitCodes.SyntaxError;
             }
 
-            List<string> librariesPath = new List<string>();
+            List<string> libraryPaths = new List<string>();
             bool unRegister = false;
             // A "/u" anywhere on the line switches every library to unregistration, whatever its
             // position; every other argument is taken as a library path.
@@ -35,12 +35,12 @@ namespace RegNET
                 }
                 else
                 {
-                    librariesPath.Add(arg);
+                    libraryPaths.Add(arg);
                 }
             }
 
             // Reached when the only arguments were "/u" switches.
-            if (librariesPath.Count == 0)
+            if (libraryPaths.Count == 0)
             {
                 Console.WriteLine("ERRORE: elenco librerie da (de)registrare vuoto.");
                 Console.WriteLine("        Sintassi corretta: RegNET.exe [/u] <percorso file DLL>");
@@ -53,15 +53,15 @@ namespace RegNET
                 // Every path is checked and every job built before any registration starts, so a
                 // missing file or an unreadable target framework stops the run with nothing
                 // changed.
-                foreach (string lPath in librariesPath)
+                foreach (string libraryPath in libraryPaths)
                 {
-                    if (File.Exists(lPath))
+                    if (File.Exists(libraryPath))
                     {
-                        registrationJobs.Add(new RegistrationJob(lPath));
+                        registrationJobs.Add(new RegistrationJob(libraryPath));
                     }
                     else
                     {
-                        Console.WriteLine("ERRORE: libreria " + lPath + " non trovata.");
+                        Console.WriteLine("ERRORE: libreria " + libraryPath + " non trovata.");
                         return (int)ExitCodes.LibraryNotFound;
                     }
                 }

@@ -35,7 +35,7 @@ namespace RegNET
         {
             // "assemblypath" is the installed tool's own executable, so its directory is the
             // folder added to PATH.
-            string libDirectory = Path.GetDirectoryName(Context.Parameters["assemblypath"]);
+            string assemblyDirectory = Path.GetDirectoryName(Context.Parameters["assemblypath"]);
             string currentPathVariable = Environment.GetEnvironmentVariable("PATH", EnvironmentVariableTarget.Machine);
 
             // Splitting drops empty entries, so rewriting PATH also removes stray ";;" sequences.
@@ -44,17 +44,17 @@ namespace RegNET
             {
                 // Matching ignores case, so an existing entry spelled differently is not added
                 // twice.
-                if (!currentPathItems.Contains(libDirectory, StringComparer.InvariantCultureIgnoreCase))
+                if (!currentPathItems.Contains(assemblyDirectory, StringComparer.InvariantCultureIgnoreCase))
                 {
-                    currentPathItems.Add(libDirectory);
+                    currentPathItems.Add(assemblyDirectory);
                 }
             }
             else
             {
-                if (currentPathItems.Contains(libDirectory, StringComparer.InvariantCultureIgnoreCase))
+                if (currentPathItems.Contains(assemblyDirectory, StringComparer.InvariantCultureIgnoreCase))
                 {
                     // Removal ignores case too, so an entry spelled differently goes as well.
-                    currentPathItems.RemoveAll(item => string.Equals(item, libDirectory, StringComparison.InvariantCultureIgnoreCase));
+                    currentPathItems.RemoveAll(item => string.Equals(item, assemblyDirectory, StringComparison.InvariantCultureIgnoreCase));
                 }
             }
 
@@ -70,16 +70,16 @@ namespace RegNET
             string runtimeDir = RuntimeEnvironment.GetRuntimeDirectory();
             string ngenPath = Path.Combine(runtimeDir, "ngen.exe");
 
-            string libPath = Context.Parameters["assemblypath"];
+            string assemblyPath = Context.Parameters["assemblypath"];
 
-            var psi = new ProcessStartInfo();
-            psi.FileName = ngenPath;
-            psi.Arguments = arguments + " \"" + libPath + "\"";
+            var startInfo = new ProcessStartInfo();
+            startInfo.FileName = ngenPath;
+            startInfo.Arguments = arguments + " \"" + assemblyPath + "\"";
 
-            var p = new System.Diagnostics.Process();
-            p.StartInfo = psi;
-            p.Start();
-            p.WaitForExit();
+            var ngen = new Process();
+            ngen.StartInfo = startInfo;
+            ngen.Start();
+            ngen.WaitForExit();
         }
 
         /// <summary>

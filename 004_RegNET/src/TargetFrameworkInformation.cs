@@ -29,9 +29,9 @@ namespace RegNET
         public void PerformChecks()
         {
             string netRootPath = null;
-            using (var adapter = Registry.LocalMachine.OpenSubKey(@"SOFTWARE\Microsoft\.NETFramework", false))
+            using (var netFrameworkKey = Registry.LocalMachine.OpenSubKey(@"SOFTWARE\Microsoft\.NETFramework", false))
             {
-                netRootPath = (string)adapter.GetValue("InstallRoot");
+                netRootPath = (string)netFrameworkKey.GetValue("InstallRoot");
             }
 
             if (string.IsNullOrEmpty(netRootPath))
@@ -85,8 +85,8 @@ namespace RegNET
                 throw new ArgumentNullException("asm");
             }
 
-            var customDatas = CustomAttributeData.GetCustomAttributes(asm);
-            if (customDatas.Count == 0)
+            var customAttributes = CustomAttributeData.GetCustomAttributes(asm);
+            if (customAttributes.Count == 0)
             {
                 throw new ArgumentException(string.Format(
                     "Assembly {0} does not apprear to have any custom attributes.", asm), "asm");
@@ -94,7 +94,7 @@ namespace RegNET
 
             // Matched by name text because reflection-only data cannot be compared to the
             // attribute type directly.
-            CustomAttributeData customData = customDatas.Where(a => a.ToString().Contains("TargetFrameworkAttribute")).FirstOrDefault();
+            CustomAttributeData customData = customAttributes.Where(a => a.ToString().Contains("TargetFrameworkAttribute")).FirstOrDefault();
             // Libraries built for 2.0 to 3.5 carry no TargetFrameworkAttribute: the runtime version
             // of the image names the framework, e.g. "v2.0.50727" gives ".NETFramework,Version=v2.0".
             if (customData == null)
