@@ -23,7 +23,7 @@ namespace Welsavio.FatturaElettronica
             // The XML is cleaned by PulisciXml before parsing.
             using (var stringReader = new StringReader(fe.PulisciXml(xml)))
             {
-                using (var originalFileStream = XmlReader.Create(stringReader))
+                using (var xmlReader = XmlReader.Create(stringReader))
                 { 
                     // The resource name must match the embedded stylesheet exactly, otherwise the
                     // stream is null and XmlReader.Create throws.
@@ -37,7 +37,7 @@ namespace Welsavio.FatturaElettronica
                                 {
                                     XslCompiledTransform xslt = new XslCompiledTransform();
                                     xslt.Load(xslReader);
-                                    xslt.Transform(originalFileStream, writer);
+                                    xslt.Transform(xmlReader, writer);
                                     // Flushing before reading the StringWriter makes sure all of
                                     // the output is in the text.
                                     writer.Flush();
@@ -69,24 +69,24 @@ namespace Welsavio.FatturaElettronica
             var assembly = Assembly.GetExecutingAssembly();
             using (var stringReader = new StringReader(xml))
             {
-                using (var originalFileStream = XmlReader.Create(stringReader))
+                using (var xmlReader = XmlReader.Create(stringReader))
                 {
                     using (Stream stream = assembly.GetManifestResourceStream("Welsavio.FatturaElettronica.XSLT." + (stileHtml == 0 ? "FoglioStileAssoSoftware23102020" : "FatturaOrdinaria") + ".xsl"))
                     {
                         using (XmlReader xslReader = XmlReader.Create(stream))
                         {
-                            using (MemoryStream myStream = new MemoryStream())
+                            using (MemoryStream outputStream = new MemoryStream())
                             {
-                                using (XmlTextWriter writer = new XmlTextWriter(myStream, System.Text.Encoding.UTF8))
+                                using (XmlTextWriter writer = new XmlTextWriter(outputStream, System.Text.Encoding.UTF8))
                                 {
-                                    using (StreamReader reader = new StreamReader(myStream, System.Text.Encoding.UTF8))
+                                    using (StreamReader reader = new StreamReader(outputStream, System.Text.Encoding.UTF8))
                                     {
                                         XslCompiledTransform xslt = new XslCompiledTransform();
                                         xslt.Load(xslReader);
-                                        xslt.Transform(originalFileStream, writer);
+                                        xslt.Transform(xmlReader, writer);
                                         // The writer fills the stream, so it must be rewound
                                         // before reading or the result is empty.
-                                        myStream.Position = 0;
+                                        outputStream.Position = 0;
                                         return reader.ReadToEnd();
                                     }
                                 }

@@ -9,7 +9,6 @@ using System.Data.SqlClient;
 using System.IO;
 using System.Linq;
 using System.Text;
-using TipoDB = Welsavio.FatturaElettronica.WebTec.WebTecTipoDB;
 
 namespace Welsavio.FatturaElettronica.Database
 {
@@ -29,7 +28,7 @@ namespace Welsavio.FatturaElettronica.Database
         /// </summary>
         public static IDbConnection Connessione(CredenzialiServizio credenziali)
         {
-            if (credenziali.TipoDB == TipoDB.Sql)
+            if (credenziali.TipoDB == WebTecTipoDB.Sql)
             {
                 SqlConnection sqlConn = new SqlConnection(credenziali.StringaConnessione);
                 sqlConn.Open();
@@ -38,9 +37,9 @@ namespace Welsavio.FatturaElettronica.Database
 
             else
             {
-                OleDbConnection sqlConn = new OleDbConnection(credenziali.StringaConnessione);
-                sqlConn.Open();
-                return sqlConn;
+                OleDbConnection oleDbConn = new OleDbConnection(credenziali.StringaConnessione);
+                oleDbConn.Open();
+                return oleDbConn;
             }
         }
 
@@ -120,7 +119,7 @@ namespace Welsavio.FatturaElettronica.Database
             if (!Directory.Exists(percorso))
                 Directory.CreateDirectory(percorso);
 
-            int argomento = 1;
+            int num = 1;
 
             string nomeOriginale = Path.GetFileName(r.Nomefile);
             string nomeFile = nomeOriginale;
@@ -130,8 +129,8 @@ namespace Welsavio.FatturaElettronica.Database
                 // then "a_2.xml", until a free name is found.
                 while (File.Exists(Path.Combine(percorso, nomeFile)))
                 {
-                    nomeFile = nomeOriginale.Substring(0, nomeOriginale.Length - 4) + "_" + argomento.ToString() + ".xml";
-                    argomento++;
+                    nomeFile = nomeOriginale.Substring(0, nomeOriginale.Length - 4) + "_" + num.ToString() + ".xml";
+                    num++;
                 }
             }
 
@@ -256,7 +255,7 @@ namespace Welsavio.FatturaElettronica.Database
                 // 0: SQLServer, 1: Access
 
                 string query = "";
-                if (credenziali.TipoDB == TipoDB.Sql)
+                if (credenziali.TipoDB == WebTecTipoDB.Sql)
                 {
                     query = "SELECT Intermediario, IdIntermediario as IdFattura, RagioneSociale as Cedente, CodiceFiscale as CedenteCodiceFiscale, \r\n                    TipoDocumento, DataDocumento as DataFattura, ImportoFattura, NDocumento as NFattura, NomeFileXml,\r\n                    CONVERT(date, DataOraInvioRicezione) as DataRicezione,\r\n                    CONVERT(time, DataOraInvioRicezione) as OraRicezione, CodiceStatoGestionale, CodiceStatoGestionale as CodiceStatoAggiornato\r\n                    FROM T2_FattureElettroniche WHERE TipoFattura = 1";
                     if (daDataRicezione.HasValue)
@@ -318,8 +317,8 @@ namespace Welsavio.FatturaElettronica.Database
 
                 var ritorno = new RisultatoRicerca
                 {
-                    NumeroRisultati = result.ToList().Count,
-                    TotaleRisultati = result.ToList().Count,
+                    NumeroRisultati = result.Count,
+                    TotaleRisultati = result.Count,
                     ElencoRisultati = result.ToArray()
                 };
 
@@ -344,7 +343,7 @@ namespace Welsavio.FatturaElettronica.Database
                 {
                     whereClause = " WHERE Intermediario = 1 AND IdIntermediario = @idFattura";
                 }
-                if (credenziali.TipoDB == TipoDB.Sql)
+                if (credenziali.TipoDB == WebTecTipoDB.Sql)
                 {
                     query = "SELECT IdIntermediario as IdFattura, RagioneSociale as Cedente, CodiceFiscale as CedenteCodiceFiscale, \r\n                    TipoDocumento, DataDocumento as DataFattura, ImportoFattura, NDocumento as NFattura, NomeFileXml,\r\n                    CONVERT(date, DataOraInvioRicezione) as DataRicezione,\r\n                    CONVERT(time, DataOraInvioRicezione) as OraRicezione, CodiceStatoGestionale, CodiceStatoGestionale as CodiceStatoAggiornato\r\n                    FROM T2_FattureElettroniche ";
                 }

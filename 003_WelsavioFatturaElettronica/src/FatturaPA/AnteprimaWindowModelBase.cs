@@ -283,13 +283,13 @@ namespace Welsavio.FatturaElettronica.FatturaPA
                 string percorsoCartella = OnRichiestaCartellaDownload();
                 if (!string.IsNullOrEmpty(percorsoCartella))
                 {
-                    foreach (var all in fatt.Allegati)
+                    foreach (var allegato in fatt.Allegati)
                     {
                         // Attachment keys are used as file names. Existing files are overwritten,
                         // and two keys that clean to the same name end up as a single file, with
                         // the last one written kept.
-                        string fileName = FixIllegalFileName(all.Key);
-                        System.IO.File.WriteAllBytes(Path.Combine(percorsoCartella, fileName), all.Value);
+                        string fileName = FixIllegalFileName(allegato.Key);
+                        System.IO.File.WriteAllBytes(Path.Combine(percorsoCartella, fileName), allegato.Value);
                     }
                     OnDownloadCompleted(percorsoCartella);
                 }
@@ -333,9 +333,9 @@ namespace Welsavio.FatturaElettronica.FatturaPA
             }
             else if (Credenziali.TipoServizio == TipoServizio.WebTec)
             {
-                var wt = new WebTecServiceProxy(Credenziali.WebTecHostUrl, Credenziali.WebTecRoot, Credenziali.WebTecDbName);
+                var service = new WebTecServiceProxy(Credenziali.WebTecHostUrl, Credenziali.WebTecRoot, Credenziali.WebTecDbName);
                 // Task.Run keeps the blocking service call off the UI thread.
-                fatt.Xml = await Task.Run(() => wt.OttieniXmlFattura(Credenziali.Utente, Credenziali.Password, fatt.IdFattura, null));
+                fatt.Xml = await Task.Run(() => service.OttieniXmlFattura(Credenziali.Utente, Credenziali.Password, fatt.IdFattura, null));
                 // An empty or whitespace-only reply writes no file and raises no event.
                 if (!string.IsNullOrWhiteSpace(fatt.Xml))
                 {
@@ -387,8 +387,8 @@ namespace Welsavio.FatturaElettronica.FatturaPA
                 {                    
                     if (Credenziali.TipoServizio == TipoServizio.WebTec)
                     {
-                        var wt = new WebTecServiceProxy(Credenziali.WebTecHostUrl, Credenziali.WebTecRoot, Credenziali.WebTecDbName);
-                        fatt.Xml = await Task.Run(() => wt.OttieniXmlFattura(Credenziali.Utente, Credenziali.Password, fatt.IdFattura, null));
+                        var service = new WebTecServiceProxy(Credenziali.WebTecHostUrl, Credenziali.WebTecRoot, Credenziali.WebTecDbName);
+                        fatt.Xml = await Task.Run(() => service.OttieniXmlFattura(Credenziali.Utente, Credenziali.Password, fatt.IdFattura, null));
                         if (!string.IsNullOrWhiteSpace(fatt.Xml))
                         {
                             MostraAnteprima(fatt);

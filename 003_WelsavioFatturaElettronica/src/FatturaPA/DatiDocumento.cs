@@ -398,11 +398,11 @@ namespace Welsavio.FatturaElettronica.FatturaPA
         /// </summary>
         private static DatiCodiceArticolo[] ConvertiCodiciArticolo(CodiceArticoloType[] codiciArticolo)
         {
-            List<DatiCodiceArticolo> linee = new List<DatiCodiceArticolo>();
+            List<DatiCodiceArticolo> codici = new List<DatiCodiceArticolo>();
 
             if (codiciArticolo == null)
             {
-                return linee.ToArray();
+                return codici.ToArray();
             }
 
             foreach (CodiceArticoloType articolo in codiciArticolo)
@@ -412,13 +412,13 @@ namespace Welsavio.FatturaElettronica.FatturaPA
                     continue;
                 }
 
-                linee.Add(new DatiCodiceArticolo
+                codici.Add(new DatiCodiceArticolo
                 {
                     CodiceTipo = articolo.CodiceTipo,
                     CodiceValore = articolo.CodiceValore
                 });
             }
-            return linee.ToArray();
+            return codici.ToArray();
         }
 
         /// <summary>
@@ -427,11 +427,11 @@ namespace Welsavio.FatturaElettronica.FatturaPA
         /// </summary>
         private static DatiScontoMaggiorazione[] ConvertiScontiMaggiorazioni(ScontoMaggiorazioneType[] scontiMaggiorazioni)
         {
-            List<DatiScontoMaggiorazione> linee = new List<DatiScontoMaggiorazione>();
+            List<DatiScontoMaggiorazione> sconti = new List<DatiScontoMaggiorazione>();
 
             if (scontiMaggiorazioni == null)
             {
-                return linee.ToArray();
+                return sconti.ToArray();
             }
 
             foreach (ScontoMaggiorazioneType smg in scontiMaggiorazioni)
@@ -441,14 +441,14 @@ namespace Welsavio.FatturaElettronica.FatturaPA
                     continue;
                 }
 
-                linee.Add(new DatiScontoMaggiorazione
+                sconti.Add(new DatiScontoMaggiorazione
                 {
                     Tipo = smg.Tipo.ToString(),
                     Percentuale = smg.PercentualeSpecified ? (double)smg.Percentuale : 0,
                     Importo = smg.ImportoSpecified ? (double)smg.Importo : 0
                 });
             }
-            return linee.ToArray();
+            return sconti.ToArray();
         }
 
         /// <summary>
@@ -456,11 +456,11 @@ namespace Welsavio.FatturaElettronica.FatturaPA
         /// </summary>
         private static DatiAltriDatiGestionali[] ConvertiAltriDatiGestionali(AltriDatiGestionaliType[] altriDatiGestionali)
         {
-            List<DatiAltriDatiGestionali> linee = new List<DatiAltriDatiGestionali>();
+            List<DatiAltriDatiGestionali> altriDati = new List<DatiAltriDatiGestionali>();
 
             if (altriDatiGestionali == null)
             {
-                return linee.ToArray();
+                return altriDati.ToArray();
             }
 
             foreach (AltriDatiGestionaliType dato in altriDatiGestionali)
@@ -470,7 +470,7 @@ namespace Welsavio.FatturaElettronica.FatturaPA
                     continue;
                 }
 
-                linee.Add(new DatiAltriDatiGestionali
+                altriDati.Add(new DatiAltriDatiGestionali
                 {
                     TipoDato = dato.TipoDato,
                     RiferimentoTesto = dato.RiferimentoTesto,
@@ -478,7 +478,7 @@ namespace Welsavio.FatturaElettronica.FatturaPA
                     RiferimentoData = dato.RiferimentoDataSpecified ? dato.RiferimentoData.ToString("yyyy-MM-dd") : ""
                 });
             }
-            return linee.ToArray();
+            return altriDati.ToArray();
         }
 
         /// <summary>

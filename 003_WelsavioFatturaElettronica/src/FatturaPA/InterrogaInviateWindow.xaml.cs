@@ -82,8 +82,8 @@ namespace Welsavio.FatturaElettronica.FatturaPA
         private void InterrogaInviateWindowModel_VedereStatoFattura(object sender, IdFatturaEventArgs e)
         {
             // The notifications window is modal, so this handler returns only after it closes.
-            var ingWnd = new InterrogaNotificheWindow(VM.Credenziali, e.IdFattura);
-            ingWnd.ShowDialog();
+            var notificheWindow = new InterrogaNotificheWindow(VM.Credenziali, e.IdFattura);
+            notificheWindow.ShowDialog();
         }
 
         private void StatoCbx_KeyDown(object sender, System.Windows.Input.KeyEventArgs e)
